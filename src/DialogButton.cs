@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections;
+
+public class DialogButton : MonoBehaviour 
+{
+	public void SetText(string text)
+	{
+		((TextMesh)transform.FindChild("Text").GetComponent<TextMesh>()).text = text;
+	}
+	
+	public void OnTapped()
+	{
+		StartCoroutine(UdpateTappedVisual());
+	}
+	
+	/// <summary>
+	/// Greys the sprite for half a second as tap feedback, then restores white.
+	/// </summary>
+	private IEnumerator UdpateTappedVisual()
+	{
+		SpriteRenderer sr = GetComponent<SpriteRenderer>();
+		sr.renderer.material.color = Color.gray;
+		yield return new WaitForSeconds(0.5f);
+		sr.renderer.material.color = Color.white;
+	}
+}

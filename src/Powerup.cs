@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Powerup
+{
+	/// <summary>
+	/// Values are used as indices into PowerupManager's list and the saved int array, so order must
+	/// stay fixed; Count is the size, not a power-up.
+	/// </summary>
+	public enum Types
+	{
+        AddMoves = 0,
+        AddTime,
+        Gus,
+        Jacqueline,
+        Matilda,
+        Teddy,
+        WishMagicTile,
+        ButterflyTile,
+        Count,
+	}
+	
+	public Types Type;
+    public int Count;
+}

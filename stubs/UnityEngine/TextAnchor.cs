@@ -1,0 +1,23 @@
+// Stand-in for the Unity engine: TextAnchor and TextAlignment, how a TextMesh lays out its text.
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft,
+		UpperCenter,
+		UpperRight,
+		MiddleLeft,
+		MiddleCenter,
+		MiddleRight,
+		LowerLeft,
+		LowerCenter,
+		LowerRight
+	}
+
+	public enum TextAlignment
+	{
+		Left,
+		Center,
+		Right
+	}
+}

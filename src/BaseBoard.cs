@@ -706,8 +706,8 @@ public abstract class BaseBoard : MonoBehaviour
 				
 				if(cbt != null)
 				{
-					// Marks the last color bomb found and the cell above it with codes 37 and 38.
-					// Both are non-zero, so CanSelectTile no longer allows those cells. The bomb
+					// Marks the last color bomb found and the cell above it with codes 37 and 38
+					// (Path1, Path2): the pointer path, and cells the chain must hold. The bomb
 					// must not be in row 0, or the row-1 index goes out of range.
 					tutData.layerData[cbt.GridPos.row, cbt.GridPos.col] = 37;
 					tutData.layerData[cbt.GridPos.row - 1, cbt.GridPos.col] = 38;
@@ -1365,7 +1365,7 @@ public abstract class BaseBoard : MonoBehaviour
 				}
 				else
 				{
-					if(board[i, j].State != TileState.Free)
+					if(board[i, j].State != BaseTile.STATE_ACTIVE)
 					{
 						return false;
 					}

@@ -109,7 +109,7 @@ public abstract class BaseTile : BoardObject {
 		// With diagonal priority, a hole with no cell directly below lets the tile slide without
 		// checking what lies above the side column.
 		if (diagonalPriority) {
-			BoardCell downCell = board.SlotAt(GridPos.row + 1, GridPos.col);
+			NormalSlot downCell = board.SlotAt(GridPos.row + 1, GridPos.col);
 
 			// empty slot
 			// tile above cannot creep in from either side

@@ -255,7 +255,7 @@ public class CloudSpawn : MonoBehaviour
     /// Undoes StartPauseTransitionIn only if the overlay is showing; the action and the Out cleanup
     /// run either way.
     /// </summary>
-    public void StartPauseTransitionOut( System.Action action )
+    public void StartPauseTransitionOut( System.Action action = null )
     {
         pause = false;
         loadingText.SetActive(false);

@@ -589,7 +589,7 @@ public class ConnectGame : BaseBoard
                 t != null &&
                 t.canBeMatched &&
                 !t.isBeingDestroyed &&
-                t.State == BaseBoard.TileState.ONBOARD;
+                t.State == BaseTile.STATE_ACTIVE;
         }
     }
 

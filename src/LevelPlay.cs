@@ -48,7 +48,7 @@ public class LevelPlay : UIInteractiveWindow {
 		selectablePowerups = PowerupManager.Instance.GetSelectablePowerups();
 		DisplayPowerups();
 		
-		defaultButton.SetText(Locale.GetString("MENU_PLAY"));
+		((UITextButton)defaultButton).SetText(Locale.GetString("MENU_PLAY"));
 
 		// Cameras are enabled only after the open transition has mostly run (1.8 times its
 		// length), so the helper icons do not render ahead of the sliding panel.

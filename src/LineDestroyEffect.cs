@@ -233,7 +233,7 @@ public class LineDestroyEffect : TileEffect
 		
 		for(int i = 0; i < max; i++)
 		{
-			Vector3 newTrailPos = ScreenPosition(r, c) + Vector3.back;
+			Vector3 newTrailPos = (Vector3)ScreenPosition(r, c) + Vector3.back;
 			// The trail moves only when the previous cell was valid, so it does not animate in
 			// from off the board.
 			if (board.ValidTilePos(r - dr, c - dc))

@@ -346,7 +346,7 @@ public class Locale
 		return resultString;
 	}
 	
-	public static string GetWrappedString(string key, int lineLenght) 
+	public static string GetWrappedString(string key, int lineLenght = 22) 
 	{
 		string source = GetString(key);	
 		string dest = string.Empty;

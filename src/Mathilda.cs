@@ -59,7 +59,7 @@ public class Mathilda : UIPowerup
 		BaseTile o = gameLogic.GetValidPowerupTile();
 		// Tiles with no colour are rejected because their colour is what gets copied to the
 		// neighbours.
-		if(o != null && o.TileColor != TileColor.None)
+		if(o != null && o.TileColor != TileColors.None)
 		{
 			o.Selected = true;
 			GridCoord coord = o.GridPos;

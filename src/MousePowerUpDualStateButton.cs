@@ -151,7 +151,7 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 	/// Turning availability off also pauses the animator (speed 0) and tints the hidden icon to 25%
 	/// gray; turning it on restores white and speed 1.
 	/// </summary>
-	public void SetAvailable(bool ava, bool lo){
+	public void SetAvailable(bool ava, bool lo = false){
 		
 		SetObjects();
 		

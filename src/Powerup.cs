@@ -4,7 +4,7 @@ public class Powerup
 {
 	/// <summary>
 	/// Values are used as indices into PowerupManager's list and the saved int array, so order must
-	/// stay fixed; Count is the size, not a power-up.
+	/// stay fixed; Count is the size, not a power-up, and None after it means none is selected.
 	/// </summary>
 	public enum Types
 	{
@@ -17,6 +17,7 @@ public class Powerup
         WishMagicTile,
         ButterflyTile,
         Count,
+        None,
 	}
 	
 	public Types Type;

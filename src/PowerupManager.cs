@@ -151,12 +151,11 @@ public class PowerupManager
 	
     public Powerup.Types GetSelectedPowerup()
     {
-        // AddMoves is returned when nothing is selected, so callers cannot tell that apart from
-        // AddMoves being chosen.
+        // None is returned when nothing is selected.
         if(selectedPowerup != null)
             return this.selectedPowerup.Type;
         else
-            return Powerup.Types.AddMoves;
+            return Powerup.Types.None;
     }
 
     public void SetFixedPowerups(string[] powerups)

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class StoreButton : UITextButton {
 
-	protected InAppPurchase.Product product = null;
+	protected InAppPurchase.Product product;
 	
 	public override void OnPressed ()
 	{

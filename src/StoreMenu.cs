@@ -377,7 +377,7 @@ public class StoreMenu : UIInteractiveWindow
 			else
 			{
 				originalWidth = 10.368f;
-				originalHeight = this.referenceHeight;
+				originalHeight = referenceHeight;
 			}
 			
 			float newScreenHeight = Camera.main.orthographicSize * 2;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// One tutorial step; layerData marks which cells may be picked and in what order.
 /// </summary>
-public class TutorialStepData
+public partial class TutorialStepData
 {
     public const int MOVES_MASK = 0;
     public const int OBJECTIVES_MASK = 1;

@@ -216,7 +216,7 @@ public class UIManager : Singleton<UIManager>
     }
     /**********************************************************************************************/
 	#region Window Instancing
-    public T ShowWindow<T>( Action closeAction) where T : UIWindowBase
+    public T ShowWindow<T>( Action closeAction = null) where T : UIWindowBase
     {        
         T window = CreateWindow<T>();
 

@@ -196,14 +196,14 @@ public class UIScrollableText : UIInteractiveWindow
         if (my_raycast.collider != null && my_raycast.collider.gameObject != null )
         {
             // The bar reacts to a release, the bubble to a press.
-            if (my_raycast.collider.gameObject == scrollBar && e.type == UIInputEvent.EventType.UP)
+            if (my_raycast.collider.gameObject == scrollBar && e.type == UIInputEvent.POINTER_UP_EVENT)
             {
                 JumpToBubble(e);
                 click_on_bar = true;
                 UIInputManager.Instance.ConsumeEvent(e);
                 return true;
             }
-            if (my_raycast.collider.gameObject == scrollBubble && e.type == UIInputEvent.EventType.DOWN)
+            if (my_raycast.collider.gameObject == scrollBubble && e.type == UIInputEvent.POINTER_DOWN_EVENT)
             {
                 bubble_grabbed = true;
                 UIInputManager.Instance.ConsumeEvent(e);
@@ -212,7 +212,7 @@ public class UIScrollableText : UIInteractiveWindow
         }
 
         // if mouse still down and bubble grabbed previously, keep grabbed
-        if (e.type == UIInputEvent.EventType.DRAGGING && bubble_grabbed)
+        if (e.type == UIInputEvent.POINTER_DRAG_EVENT && bubble_grabbed)
         {
             JumpToBubble(e);
             bubble_grabbed = true;

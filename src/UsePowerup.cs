@@ -174,7 +174,7 @@ public class UsePowerup : UIInteractiveWindow
 			powerButton.SetText("+");
 		}
 		
-		if(usablePowerup.Type == Powerup.PowerupType.EXTRA_MOVES)
+		if(usablePowerup.Type == Powerup.Types.AddMoves)
 		{
 			powerButton.GetComponent<SpriteRenderer>().sprite = addMovesSprite;
 		}
@@ -211,7 +211,7 @@ public class UsePowerup : UIInteractiveWindow
 		close_overlay_on_default = false;
 
 		//NOPE I give up.
-		UIManager.OnCloseDelegate end_action;
+		System.Action end_action;
 		end_action = delegate()
 		{
 			Singleton<UIManager>.Instance.ShowWindow<LevelFailed>( delegate()
@@ -271,7 +271,7 @@ public class UsePowerup : UIInteractiveWindow
 	
 	void EnterBuy()
 	{
-		if(usablePowerup.Type == Powerup.PowerupType.EXTRA_MOVES)
+		if(usablePowerup.Type == Powerup.Types.AddMoves)
 		{
 			powerButton.GetComponent<SpriteRenderer>().sprite = addMovesSprite;
 		}
@@ -322,7 +322,7 @@ public class UsePowerup : UIInteractiveWindow
 		fx.SetActive(true);
 		fx.GetComponent<ParticleSystem>().Play();
 		
-		if( usablePowerup.Type == Powerup.PowerupType.EXTRA_MOVES )
+		if( usablePowerup.Type == Powerup.Types.AddMoves )
 		{
 			Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.power_up_moves_sfx, false);
 		}
@@ -360,7 +360,7 @@ public class UsePowerup : UIInteractiveWindow
 		
 		powerButton.gameObject.SetActive(true);
 		
-		if(usablePowerup.Type == Powerup.PowerupType.EXTRA_MOVES)
+		if(usablePowerup.Type == Powerup.Types.AddMoves)
 		{
 			// Wraps at 32 characters and fills %1 with the owned count.
 			string txt = Locale.GetWrappedString("LOSE_CONTINUE_MOVES", 32);

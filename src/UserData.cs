@@ -428,7 +428,7 @@ public class UserData
     /// Save & Load
     //----------------------------------------------------------
     //----------------------------------------------------------
-    public void Save(bool bSaveInCloud)
+    public void Save(bool bSaveInCloud = true)
     {
         // The main file is always written; the flag adds the backup copy.
         SaveToDisk();

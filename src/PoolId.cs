@@ -1,0 +1,10 @@
+public enum PoolId
+{
+	FloatingText,
+	ButterflyTrail,
+	NormalTileExplosion,
+	LineDestroyer,
+	SelectionSegment,
+	ColorBombArrow,
+	LineDestroyerEffect,
+}

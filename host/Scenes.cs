@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Build(string name)
 	{
@@ -12,11 +12,21 @@ public static class Scenes
 			case "intro":
 				Intro();
 				break;
+			case "saga":
+				Saga();
+				break;
+			case "mixedScene":
+				Play();
+				break;
 			default:
 				Debug.Log("scene " + name + ": its start objects are not built yet");
 				break;
 		}
 	}
+
+	static partial void Saga();
+
+	static partial void Play();
 
 	static GameObject Make(string name, GameObject parent = null, params Type[] components)
 	{

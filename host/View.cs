@@ -3,11 +3,13 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-public static class View
+public static partial class View
 {
 	public static void Print(TextWriter output)
 	{
 		output.WriteLine("scene: " + EngineLoop.CurrentScene);
+		Saga(output);
+		Board(output);
 		foreach(UIWindowBase window in EngineLoop.LiveObjects.Where(o => o.activeInHierarchy)
 			.Select(o => o.GetComponent<UIWindowBase>()).Where(w => w != null))
 		{
@@ -22,4 +24,8 @@ public static class View
 			}
 		}
 	}
+
+	static partial void Saga(TextWriter output);
+
+	static partial void Board(TextWriter output);
 }

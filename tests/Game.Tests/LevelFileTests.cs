@@ -35,13 +35,17 @@ public class LevelFileTests
 	}
 
 	[Fact]
-	public void LevelFileWithABlankCellIsRejected()
+	public void DownloadedLevelFileLoadsBeforeTheBundledOneAndABlankCellIsRejected()
 	{
 		string bundled = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Levels/normal/Level01.xml"));
-		string path = Path.Combine(Application.persistentDataPath, "levels", "normal", "Level02.xml");
+		string path = Path.Combine(Application.persistentDataPath, "levels", "normal", "Level01.xml");
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, bundled.Replace("18,18,18,18,18,18\n</data>", "18,18,,18,18,18\n</data>"));
+		File.WriteAllText(path, bundled.Replace("\"NumMoves\" value=\"20\"", "\"NumMoves\" value=\"7\""));
 
-		Assert.Throws<FormatException>(() => LevelManager.SetCurrentLevel(2, false));
+		LevelManager.SetCurrentLevel(1, false);
+		Assert.Equal(7, LevelManager.GetCurrentLevel().loseConditionMoves.GetAmountRemaining());
+
+		File.WriteAllText(path, bundled.Replace("18,18,18,18,18,18\n</data>", "18,18,,18,18,18\n</data>"));
+		Assert.Throws<FormatException>(() => LevelManager.SetCurrentLevel(1, false));
 	}
 }

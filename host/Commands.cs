@@ -42,6 +42,9 @@ public static class Commands
 			case "drag":
 				Drag(words.Skip(1).ToArray());
 				break;
+			case "dragat":
+				DragAt(words.Skip(1).Select(Number).ToArray());
+				break;
 			case "wheel":
 				Input.Scroll(Number(words[1]));
 				EngineLoop.Step();
@@ -100,12 +103,34 @@ public static class Commands
 		return new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
 	}
 
+	/// <summary>
+	/// Presses and releases the mouse at a screen point, then runs one more frame: the game reads
+	/// a frame's input at its end (UIInputManager.UpdateInput in LateUpdate) and acts on it in the next.
+	/// </summary>
 	static void Press(Vector3 point)
 	{
 		Input.mousePosition = point;
 		Input.SetMouseButton(true);
 		EngineLoop.Step();
 		Input.SetMouseButton(false);
+		EngineLoop.Step();
+		EngineLoop.Step();
+	}
+
+	/// <summary>
+	/// Holds the mouse down at the first screen point (x y), moves through the others a few
+	/// frames each, and releases on the last.
+	/// </summary>
+	static void DragAt(float[] xy)
+	{
+		for(int i = 0; i + 1 < xy.Length; i += 2)
+		{
+			Input.mousePosition = new Vector3(xy[i], xy[i + 1], 0f);
+			Input.SetMouseButton(true);
+			EngineLoop.Run(0.1f);
+		}
+		Input.SetMouseButton(false);
+		EngineLoop.Step();
 		EngineLoop.Step();
 	}
 

@@ -19,6 +19,8 @@ public static class Program
 		{
 			Commands.Run(line);
 		}
+		// The engine tells every behaviour before the program ends, as a device does on quit.
+		EngineLoop.SendToAll("OnApplicationQuit", null);
 		return 0;
 	}
 }

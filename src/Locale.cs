@@ -331,7 +331,7 @@ public class Locale
 				else 
 				{
 					currentLinesLetterCount = currentLettersCount;
-					resultString += currentWord.Replace(" ", "\n");
+					resultString += currentWord.StartsWith(" ") ? "\n" + currentWord.Substring(1) : currentWord;
 				}
 				
 				currentWord = string.Empty;

@@ -43,6 +43,8 @@ public class LevelPlay : UIInteractiveWindow {
 	
 		DisplayTargetScore();
 		
+		DisplayScore();
+		
 		DisplayStars();
 		
 		selectablePowerups = PowerupManager.Instance.GetSelectablePowerups();

@@ -140,21 +140,24 @@ public static class Commands
 	/// </summary>
 	static void Drag(string[] cells)
 	{
-		Board board = UnityEngine.Object.FindObjectOfType(typeof(Board)) as Board;
-		if(board == null)
+		ConnectGame game = UnityEngine.Object.FindObjectOfType(typeof(ConnectGame)) as ConnectGame;
+		if(game == null || game.tileContainer == null)
 		{
 			output.WriteLine("no board to drag on");
 			return;
 		}
+		Board board = game.GetComponent<Board>();
+		Transform tiles = game.tileContainer;
 		for(int i = 0; i < cells.Length; i++)
 		{
 			string[] rc = cells[i].Split(',');
 			Vector3 local = board.GetLocalPos(int.Parse(rc[0]), int.Parse(rc[1]));
-			Input.mousePosition = ScreenPoint(board.transform.position + Vector3.Scale(local, board.transform.lossyScale));
+			Input.mousePosition = ScreenPoint(tiles.position + Vector3.Scale(local, tiles.lossyScale));
 			Input.SetMouseButton(true);
 			EngineLoop.Run(0.1f);
 		}
 		Input.SetMouseButton(false);
+		EngineLoop.Step();
 		EngineLoop.Step();
 	}
 }

@@ -234,8 +234,11 @@ public abstract class BaseBoard : MonoBehaviour
 					else if(special == 29)
 					{
 						// Uses tilenum-1 as the index, so this only works when the tile layer
-						// holds a color code 1..6 in the same cell.
+						// holds a color code 1..6 in the same cell. The link tile replaces that
+						// tile, which is destroyed as in the trapped branch.
+						var oldTile = board.TileAt(row, col);
 						SpawnTile<LinkTile>(row, col, tileTranslate[tilenum - 1]);
+						GameObject.DestroyImmediate(oldTile.gameObject);
 					}
 					//line destroyer
 					else if(special == 25 || special == 26 || special == 27)

@@ -1263,9 +1263,9 @@ public class ConnectGame : BaseBoard
                     {
                         newEggTile = SpawnTile<EggTile>(t.GridPos.row, t.GridPos.col, TileColors.None, true);
                     }
-                    BreakTile(t, true, true);
                     int score = lineDestroyScore + crossDestroyScore + butterflyDestroyScore;
                     t.tileScore = score;
+                    BreakTile(t, true, true);
                 }
 
                 else if (t is NormalTile && levelData.wishMagicMax >= 1)

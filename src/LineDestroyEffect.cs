@@ -225,8 +225,9 @@ public class LineDestroyEffect : TileEffect
 		int row = GridPos.row;
 		int col = GridPos.col;
 		
-		// The sweep covers at most 8 cells including its start, regardless of board size.
-		int max = 8;
+		// The sweep covers as many cells as the longest board side, so it reaches the far edge
+		// from any start, as the preview does.
+		int max = board.Cols > board.Rows ? board.Cols : board.Rows;
 
 		int r = row;
 		int c = col;

@@ -109,7 +109,7 @@ public class ConnectGame : BaseBoard
     IEnumerator DelayedScaleIGM()
     {
         yield return new WaitForEndOfFrame();
-        ((InGameMenu)Singleton<UIManager>.Instance.GetCurrentWindow()).ForceScale();
+        (Singleton<UIManager>.Instance.GetCurrentWindow() as InGameMenu)?.ForceScale();
     }
 
     public override void LoadLevel()

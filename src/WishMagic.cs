@@ -64,11 +64,9 @@ public class WishMagic : UIPowerup
 		Destroy(puff);
 		
 		
-		// Finished runs before the board clears broken tiles, so the count updates without waiting
-		// for the cascade.
+		// Finished hands the board back (it settles the fall and ends the turn once), as for the
+		// other powerups.
 		Finished();
-
-		yield return StartCoroutine(gameLogic.DestroyTiles(false));
 	}
 	
 }

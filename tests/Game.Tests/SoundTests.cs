@@ -1,0 +1,40 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// Music through AudioManager (J26): the game's track in play, the lose and win tracks, and the
+/// game's track again when play goes on.
+/// </summary>
+public class SoundTests
+{
+	static string[] Views(string data, params string[] commands)
+	{
+		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level7", "wait 4", "tap ButtonPlay", "wait 6", "screen" }
+			.Concat(commands).ToArray());
+		Assert.DoesNotContain("Error:", output);
+		return output.Split("> screen\n").Skip(1).ToArray();
+	}
+
+	static string Save()
+	{
+		string data = HostRun.NewDataFolder();
+		UnityEngine.EngineLoop.Reset(data);
+		UserData.Instance.Reset();
+		UserData.Instance.lastLevelUnlocked = 7;
+		UserData.Instance.Save(true);
+		return data;
+	}
+
+	[Fact]
+	public void PlayLoseAndWinEachHaveTheirMusic()
+	{
+		string[] lost = Views(Save(), "drag 5,0 5,1 5,2", "wait 2", "drag 5,3 5,4 5,5", "wait 2", "drag 5,0 5,1 5,2", "wait 6", "screen",
+			"tap ButtonOk", "wait 1", "screen");
+		string[] won = Views(Save(), "drag 5,0 5,1 5,2 5,3 5,4 5,5", "wait 12", "screen");
+
+		Assert.Contains("music: game_music (playing)", lost[0]);
+		Assert.Contains("music: lose_music", lost[1]);
+		Assert.Contains("music: game_music (playing)", lost[2]);
+		Assert.Contains("music: win_music", won[1]);
+	}
+}

@@ -1,4 +1,4 @@
-// The host's text view: the scene, the music, the open windows with their texts and buttons, and the board in play.
+// The host's text view: the scene, the music and sounds playing, the open windows with their texts and buttons, and the board in play.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,6 +14,11 @@ public static partial class View
 		if(music != null && music.clip != null)
 		{
 			output.WriteLine("music: " + music.clip.name + (music.isPlaying ? " (playing)" : " (stopped)"));
+		}
+		string[] sounds = EngineLoop.LiveObjects.Where(o => o.name == "One shot audio").Select(o => o.GetComponent<AudioSource>().clip.name).ToArray();
+		if(sounds.Length > 0)
+		{
+			output.WriteLine("sounds: " + string.Join(", ", sounds));
 		}
 		Saga(output);
 		Board(output);

@@ -1,11 +1,8 @@
-// Stand-in for the Unity engine: Animator and AnimatorStateInfo; parameters are kept, the state is the last one asked for.
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine: Animator and AnimatorStateInfo; the state is the last one asked for.
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		string state = "Idle";
 
 		public float speed = 1f;
@@ -13,7 +10,6 @@ namespace UnityEngine
 		/// <summary>Setting a bool true enters the state of that name; clearing it goes back to "Idle".</summary>
 		public void SetBool(string name, bool value)
 		{
-			bools[name] = value;
 			if (value)
 			{
 				state = name;
@@ -22,12 +18,6 @@ namespace UnityEngine
 			{
 				state = "Idle";
 			}
-		}
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			return bools.TryGetValue(name, out value) && value;
 		}
 
 		public void SetTrigger(string name) { state = name; }

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		/// <summary>The folder given to EngineLoop.Reset.</summary>
 		public static string persistentDataPath { get; private set; }
-		public static string loadedLevelName { get { return EngineLoop.CurrentScene; } }
 		/// <summary>Android: the game's input path that reads both mouse and touch.</summary>
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 

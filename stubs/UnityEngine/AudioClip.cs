@@ -5,10 +5,6 @@ namespace UnityEngine
 	{
 		float seconds = 1f;
 
-		public float length
-		{
-			get { return seconds; }
-			set { seconds = value; }
-		}
+		public float length { get { return seconds; } }
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
 
 		public bool isPlaying { get { return playing; } }
 
@@ -15,8 +14,15 @@ namespace UnityEngine
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
 
+		/// <summary>As in Unity: a "One shot audio" object plays the clip there and is destroyed once it is over.</summary>
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
+			GameObject go = new GameObject("One shot audio");
+			go.transform.position = position;
+			AudioSource source = go.AddComponent<AudioSource>();
+			source.clip = clip;
+			source.Play();
+			Destroy(go, clip.length);
 		}
 	}
 }

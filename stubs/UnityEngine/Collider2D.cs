@@ -9,15 +9,13 @@ namespace UnityEngine
 	public sealed class BoxCollider2D : Collider2D
 	{
 		public Vector2 size { get; set; } = new Vector2(1f, 1f);
-		public Vector2 offset { get; set; }
 
 		/// <summary>The box around the object's world position, scaled by lossyScale; rotation is ignored.</summary>
 		internal override bool Contains(Vector2 point)
 		{
 			Vector3 scale = transform.lossyScale, p = transform.position;
-			float cx = p.x + offset.x * scale.x, cy = p.y + offset.y * scale.y;
 			float hw = System.Math.Abs(size.x * scale.x) / 2f, hh = System.Math.Abs(size.y * scale.y) / 2f;
-			return point.x >= cx - hw && point.x <= cx + hw && point.y >= cy - hh && point.y <= cy + hh;
+			return point.x >= p.x - hw && point.x <= p.x + hw && point.y >= p.y - hh && point.y <= p.y + hh;
 		}
 	}
 }

@@ -37,10 +37,5 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
-
-		public override string ToString()
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-		}
 	}
 }

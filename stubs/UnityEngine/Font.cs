@@ -15,7 +15,6 @@ namespace UnityEngine
 				}
 				return fontMaterial;
 			}
-			set { fontMaterial = value; }
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
 		static bool held, pressed, released;
 		static float wheel;
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static Touch[] touches = new Touch[0];
+		static readonly Touch[] touches = new Touch[0];
 
 		/// <summary>Screen pixels from the bottom left; set by the host.</summary>
 		public static Vector3 mousePosition { get; set; }
@@ -35,9 +35,6 @@ namespace UnityEngine
 		/// <summary>Host: the "Mouse ScrollWheel" axis during the next frame.</summary>
 		public static void Scroll(float amount) { wheel += amount; }
 
-		/// <summary>Host: the touches seen from now on, until set again.</summary>
-		public static void SetTouches(params Touch[] current) { touches = current; }
-
 		internal static void EndFrame()
 		{
 			pressed = released = false;
@@ -50,7 +47,6 @@ namespace UnityEngine
 			EndFrame();
 			held = false;
 			mousePosition = Vector3.zero;
-			touches = new Touch[0];
 		}
 	}
 }

@@ -35,30 +35,6 @@ namespace UnityEngine
 			return colors.TryGetValue(propertyName, out c) ? c : Color.white;
 		}
 
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			return floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture t;
-			return textures.TryGetValue(propertyName, out t) ? t : null;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 v;
-			return scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-		}
-
 		/// <summary>A copy of this material for the given renderer alone, named as Unity names instances.</summary>
 		internal Material InstanceFor(Renderer renderer)
 		{

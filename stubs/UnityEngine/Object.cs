@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		/// <summary>A GameObject or a Component's GameObject is copied with its children; the copy's matching object is returned.</summary>
 		public static Object Instantiate(Object original)
 		{

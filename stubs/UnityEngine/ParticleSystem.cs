@@ -5,8 +5,7 @@ namespace UnityEngine
 {
 	public enum ParticleSystemSimulationSpace
 	{
-		Local,
-		World
+		Local
 	}
 
 	public class ParticleSystem : Component

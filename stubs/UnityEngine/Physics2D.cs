@@ -6,8 +6,6 @@ namespace UnityEngine
 		internal RaycastHit2D(Collider2D collider) { this.collider = collider; }
 
 		public Collider2D collider { get; }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D

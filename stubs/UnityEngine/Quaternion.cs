@@ -33,42 +33,6 @@ namespace UnityEngine
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 
-		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
-
-		/// <summary>Angles in degrees, each in [0, 360), that Euler turns back into this rotation.</summary>
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float m02 = 2f * (x * z + w * y), m22 = 1f - 2f * (x * x + y * y);
-				float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
-				float m12 = 2f * (y * z - w * x);
-				double ax = Math.Asin(Math.Clamp(-m12, -1f, 1f)), ay, az;
-				if (Math.Abs(m12) < 0.9999f)
-				{
-					ay = Math.Atan2(m02, m22);
-					az = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-					ay = Math.Atan2(-m20, m00);
-					az = 0.0;
-				}
-				return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
-			}
-		}
-
-		static float Degrees(double radians)
-		{
-			float d = (float)(radians * 180.0 / Math.PI);
-			if (d < 0f)
-			{
-				d += 360f;
-			}
-			return d >= 360f ? 0f : d + 0f;
-		}
-
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
@@ -173,11 +137,6 @@ namespace UnityEngine
 			Vector3 u = new Vector3(q.x, q.y, q.z);
 			Vector3 t = Vector3.Cross(u, v) * 2f;
 			return v + t * q.w + Vector3.Cross(u, t);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 		}
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		public Material sharedMaterial
 		{
-			get { return mats.Length > 0 ? mats[0] : null; }
 			set { SetMaterial(0, value); }
 		}
 

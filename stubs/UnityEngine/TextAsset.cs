@@ -5,10 +5,6 @@ namespace UnityEngine
 	{
 		readonly string content;
 
-		public TextAsset() : this("")
-		{
-		}
-
 		public TextAsset(string text) { content = text; }
 
 		public string text { get { return content; } }

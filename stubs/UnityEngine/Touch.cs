@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Touch, one finger on the screen as the host reports it.
+// Stand-in for the Unity engine: Touch, one finger on the screen (the host reports none).
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -12,17 +12,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public Touch(int fingerId, Vector2 position, Vector2 deltaPosition, TouchPhase phase)
-		{
-			this.fingerId = fingerId;
-			this.position = position;
-			this.deltaPosition = deltaPosition;
-			this.phase = phase;
-		}
-
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
+		public Vector2 position { get; }
+		public Vector2 deltaPosition { get; }
+		public TouchPhase phase { get; }
 	}
 }

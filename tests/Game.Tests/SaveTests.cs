@@ -84,8 +84,11 @@ public class SaveTests
 	public void CloudIsNeverSignedInAndADownloadedSaveMergesTheBestOfEachLevel()
 	{
 		UserCloudUploadedDelegateEventArgs saved = null;
+		UserCloudDownloadDelegateEventArgs downloaded = null;
 		SkyDriveUtility.SaveInCloud(args => saved = args).MoveNext();
+		SkyDriveUtility.DownloadFromCloud(args => downloaded = args).MoveNext();
 		Assert.False(saved.Result);
+		Assert.False(downloaded.Result);
 
 		UserData.Instance.SetLevelScore(false, 1, 500);
 		UserData.Instance.SetLevelStars(2, 3);

@@ -2,8 +2,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Music through AudioManager (J26): the game's track in play, the lose and win tracks, and the
-/// game's track again when play goes on.
+/// Music and sounds through AudioManager (J26): the game's track in play, the lose and win tracks,
+/// the game's track again when play goes on, and button sounds that follow the sound toggle.
 /// </summary>
 public class SoundTests
 {
@@ -36,5 +36,17 @@ public class SoundTests
 		Assert.Contains("music: lose_music", lost[1]);
 		Assert.Contains("music: game_music (playing)", lost[2]);
 		Assert.Contains("music: win_music", won[1]);
+	}
+
+	[Fact]
+	public void ButtonSoundsPlayUntilSoundIsTurnedOff()
+	{
+		string output = HostRun.Run(HostRun.NewDataFolder(), "wait 2", "tap Continue", "wait 7", "tap Options", "screen", "wait 1",
+			"tap Sound", "wait 2", "tap HowToPlay", "screen");
+		string[] views = output.Split("> screen\n").Skip(1).ToArray();
+
+		Assert.Contains("sounds: button_sfx", views[0]);
+		Assert.Contains("button Sound: Sound off", views[1]);
+		Assert.DoesNotContain("sounds:", views[1]);
 	}
 }

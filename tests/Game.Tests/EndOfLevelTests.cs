@@ -21,14 +21,12 @@ public class EndOfLevelTests
 	/// <summary>Power-up stock in the save's order: moves, time, Gus, Jacqueline, Matilda, Teddy, wand, butterfly.</summary>
 	static string DataWithSave(int unlocked, int lives, params int[] powerups)
 	{
-		string data = HostRun.NewDataFolder();
-		EngineLoop.Reset(data);
-		UserData.Instance.Reset();
-		UserData.Instance.lastLevelUnlocked = unlocked;
-		UserData.Instance.SetLives(lives);
-		UserData.Instance.SetPowerups(powerups.Length > 0 ? powerups : new int[8]);
-		UserData.Instance.Save(true);
-		return data;
+		return HostRun.DataWithSave(saved =>
+		{
+			saved.lastLevelUnlocked = unlocked;
+			saved.SetLives(lives);
+			saved.SetPowerups(powerups.Length > 0 ? powerups : new int[8]);
+		});
 	}
 
 	static UserData Saved(string data)
@@ -49,21 +47,12 @@ public class EndOfLevelTests
 		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level" + level, "wait 4", "tap ButtonPlay", "wait 6" }
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
-		return output.Split("> screen\n").Skip(1).Select(v => v.Split("\n> ")[0]).Append(output).ToArray();
+		return HostRun.Views(output).Append(output).ToArray();
 	}
 
 	static int Number(string view, string pattern)
 	{
 		return int.Parse(Regex.Match(view, pattern).Groups[1].Value);
-	}
-
-	/// <summary>The board grid of a view: one token a cell.</summary>
-	static string[][] Grid(string view)
-	{
-		string[] lines = view.Split('\n');
-		int header = Array.FindIndex(lines, l => l.StartsWith("     0"));
-		return lines.Skip(header + 1).TakeWhile(l => !l.StartsWith("hud:"))
-			.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()).ToArray();
 	}
 
 	/// <summary>Level n in scene "mixedScene", loaded in this process as the host would after the intro, settled.</summary>
@@ -192,7 +181,7 @@ public class EndOfLevelTests
 		string[] views = PlayFromMap(data, 22, "screen", "tap Butterfly(Clone)", "drag 3,0", "wait 4", "screen",
 			"tap WishMagic(Clone)", "drag 6,6", "wait 3", "screen", "tap Mathilda(Clone)", "drag 3,3", "wait 5", "screen",
 			"tap Butterfly(Clone)", "wait 1", "screen");
-		string[][] before = Grid(views[0]), recoloured = Grid(views[3]);
+		string[][] before = HostRun.Grid(views[0]), recoloured = HostRun.Grid(views[3]);
 
 		Assert.Equal(new[] { "R", "B", "G", "O", "P", "R", "B" }, before[3]);
 		Assert.Contains("Score 1500 |", views[1]);
@@ -217,9 +206,9 @@ public class EndOfLevelTests
 
 		Assert.Contains("hud: Moves 15 | Score 0", views[0]);
 		Assert.Contains("hud: Moves 12 |", views[1]);
-		Assert.Equal(new[] { "R|", "R", "R", "B", "B", "B" }, Grid(views[1])[5]);
+		Assert.Equal(new[] { "R|", "R", "R", "B", "B", "B" }, HostRun.Grid(views[1])[5]);
 		Assert.Contains("hud: Moves 12 |", views[2]);
-		Assert.Equal(Grid(views[1]), Grid(views[2]));
+		Assert.Equal(HostRun.Grid(views[1]), HostRun.Grid(views[2]));
 		Assert.Contains("hud: Moves 11 |", views[3]);
 		Assert.Contains("R+", views[3]);
 		Assert.Equal(Enumerable.Range(1, 6).Select(s => "tutorial_step_" + s).ToArray(),

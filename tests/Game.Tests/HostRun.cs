@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 
 /// <summary>
 /// Runs the program as a player would: the host started in its own process on a data folder,
@@ -34,5 +36,31 @@ public static class HostRun
 			}
 			return output + errors;
 		}
+	}
+
+	/// <summary>What each "screen" command printed, in order.</summary>
+	public static string[] Views(string output)
+	{
+		return output.Split("> screen\n").Skip(1).Select(v => v.Split("\n> ")[0]).ToArray();
+	}
+
+	/// <summary>The board grid of a view: one token a cell.</summary>
+	public static string[][] Grid(string view)
+	{
+		string[] lines = view.Split('\n');
+		int header = Array.FindIndex(lines, l => l.StartsWith("     0"));
+		return lines.Skip(header + 1).TakeWhile(l => !l.StartsWith("hud:"))
+			.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()).ToArray();
+	}
+
+	/// <summary>A new data folder whose save holds what fill gives UserData, written by UserData itself.</summary>
+	public static string DataWithSave(Action<UserData> fill)
+	{
+		string data = NewDataFolder();
+		EngineLoop.Reset(data);
+		UserData.Instance.Reset();
+		fill(UserData.Instance);
+		UserData.Instance.Save(true);
+		return data;
 	}
 }

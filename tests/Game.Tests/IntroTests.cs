@@ -20,12 +20,6 @@ public class IntroTests : IDisposable
 		Locale.LoadLocale("en_US");
 	}
 
-	/// <summary>What each "screen" command printed, in order.</summary>
-	static string[] Views(string output)
-	{
-		return output.Split("> screen\n").Skip(1).Select(v => v.Split("\n> ")[0]).ToArray();
-	}
-
 	static readonly string[] ToMainMenu = { "wait 2", "tap Continue", "wait 7" };
 
 	[Fact]
@@ -33,7 +27,7 @@ public class IntroTests : IDisposable
 	{
 		string data = HostRun.NewDataFolder();
 		string first = HostRun.Run(data, "wait 2", "screen", "tap Continue", "wait 5.5", "screen", "wait 1.5", "screen");
-		string[] views = Views(first);
+		string[] views = HostRun.Views(first);
 
 		Assert.Contains("Warning: UserData.Load(userdatab.dat)", first);
 		Assert.Contains("music: game_music (playing)", views[0]);
@@ -56,7 +50,7 @@ public class IntroTests : IDisposable
 		string data = HostRun.NewDataFolder();
 		string output = HostRun.Run(data, ToMainMenu.Concat(new[] { "tap MoreGames", "wait 1", "screen", "wait 2", "key escape", "wait 1", "screen",
 			"tap No", "wait 1", "screen", "tap Play", "wait 3", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.Contains(Application.internetReachability == NetworkReachability.NotReachable
 			? "window UITimedMessage (top)\n  text Message: No network connection. Please / try again later." : "[ReferralStore] show", output);
@@ -76,7 +70,7 @@ public class IntroTests : IDisposable
 		string output = HostRun.Run(data, ToMainMenu.Concat(new[] { "tap Options", "wait 1", "tap Sound", "tap Music", "wait 1", "screen",
 			"tap HowToPlay", "wait 1", "screen", "dragat 640 200 640 700", "wait 1", "screen", "tap Close", "wait 1",
 			"tap About", "wait 1", "screen", "tap Terms", "wait 1", "tap Yes", "wait 1", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.Contains("music: game_music (stopped)", views[0]);
 		Assert.Contains("button Sound: Sound off\n  button Music: Music off", views[0]);

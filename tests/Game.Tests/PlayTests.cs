@@ -19,12 +19,6 @@ public class PlayTests
 		UserData.Instance.Reset();
 	}
 
-	/// <summary>What each "screen" command printed, in order.</summary>
-	static string[] Views(string output)
-	{
-		return output.Split("> screen\n").Skip(1).Select(v => v.Split("\n> ")[0]).ToArray();
-	}
-
 	/// <summary>
 	/// Runs the host from its start with level n unlocked: intro, main menu Play, the level's icon
 	/// on the map, Play in its prompt; then the commands (Settle first to play on a settled board).
@@ -32,29 +26,16 @@ public class PlayTests
 	/// </summary>
 	static string[] PlayFromMap(int level, params string[] commands)
 	{
-		string data = HostRun.NewDataFolder();
-		EngineLoop.Reset(data);
-		UserData.Instance.Reset();
-		UserData.Instance.lastLevelUnlocked = level;
-		UserData.Instance.Save(true);
+		string data = HostRun.DataWithSave(saved => saved.lastLevelUnlocked = level);
 		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level" + level, "wait 4", "tap ButtonPlay" }
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 		Assert.Contains(views, v => v.Contains("level " + level + ":"));
 		return views;
 	}
 
 	const string Settle = "wait 6";
-
-	/// <summary>The board grid of a view: one token a cell.</summary>
-	static string[][] Grid(string view)
-	{
-		string[] lines = view.Split('\n');
-		int header = Array.FindIndex(lines, l => l.StartsWith("     0"));
-		return lines.Skip(header + 1).TakeWhile(l => !l.StartsWith("hud:"))
-			.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()).ToArray();
-	}
 
 	[Fact]
 	public void LevelFromTheMapShowsItsSlotsTilesSpecialsGoalsMovesAndScore()
@@ -62,8 +43,8 @@ public class PlayTests
 		string[] views = PlayFromMap(13, Settle, "screen");
 
 		Assert.Contains("level 13: 5x5, ready", views[0]);
-		Assert.Equal(new[] { "R&/l", "R&/l", "R", "O", "P" }, Grid(views[0])[2]);
-		Assert.Equal(new[] { "O", "P", "O", "P/l", "O/l" }, Grid(views[0])[3]);
+		Assert.Equal(new[] { "R&/l", "R&/l", "R", "O", "P" }, HostRun.Grid(views[0])[2]);
+		Assert.Equal(new[] { "O", "P", "O", "P/l", "O/l" }, HostRun.Grid(views[0])[3]);
 		Assert.Contains("hud: Moves 20 | Score 0 | goals: goal_sew 4, 2\n", views[0]);
 		Assert.Contains("goals: LinkSlot 0/4, LinkTile 0/2, score 0/300, stars 0", views[0]);
 	}
@@ -73,9 +54,9 @@ public class PlayTests
 	{
 		string[] views = PlayFromMap(3, Settle, "screen", "drag 0,0 1,1", "wait 1", "screen", "drag 0,0 1,1 2,2 3,3 2,2", "wait 2", "screen");
 
-		Assert.Equal(Grid(views[0]), Grid(views[1]));
+		Assert.Equal(HostRun.Grid(views[0]), HostRun.Grid(views[1]));
 		Assert.Contains("hud: Moves 15 | Score 0", views[1]);
-		string[][] after = Grid(views[2]);
+		string[][] after = HostRun.Grid(views[2]);
 		Assert.Equal(new[] { "O", "P", "G" }, new[] { after[0][0], after[0][1], after[0][2] });
 		Assert.Equal(new[] { "B", "B", "G", "P", "O" }, after[1]);
 		Assert.Equal(new[] { "G", "G", "G", "B", "B" }, after[2]);
@@ -92,10 +73,10 @@ public class PlayTests
 		string noLasso = PlayFromMap(4, loop)[0];
 
 		Assert.Contains("Score 510", lasso);
-		Assert.Equal(new[] { "R", "P", "R", "B", "R" }, Grid(lasso)[2]);
+		Assert.Equal(new[] { "R", "P", "R", "B", "R" }, HostRun.Grid(lasso)[2]);
 		Assert.Contains("level 4: 5x5, ready, no lasso", noLasso);
 		Assert.Contains("Score 410", noLasso);
-		Assert.Equal(new[] { "R", "B", "R", "B", "R" }, Grid(noLasso)[2]);
+		Assert.Equal(new[] { "R", "B", "R", "B", "R" }, HostRun.Grid(noLasso)[2]);
 	}
 
 	[Fact]
@@ -105,11 +86,11 @@ public class PlayTests
 			"drag 2,0 2,1 2,2 2,3 2,4 2,5 3,5 3,4 3,3 3,2 3,1 3,0", "wait 4", "screen",
 			"drag 4,0 4,1 4,2 4,3 4,4 4,5 5,5 5,4 5,3", "wait 4", "screen");
 
-		Assert.Equal("R-", Grid(views[0])[1][5]);
+		Assert.Equal("R-", HostRun.Grid(views[0])[1][5]);
 		Assert.Contains("Score 1030 |", views[0]);
-		Assert.Equal("*", Grid(views[1])[3][0]);
+		Assert.Equal("*", HostRun.Grid(views[1])[3][0]);
 		Assert.Contains("Score 5510 |", views[1]);
-		Assert.Equal("O+", Grid(views[2])[5][3]);
+		Assert.Equal("O+", HostRun.Grid(views[2])[5][3]);
 		Assert.Contains("Score 7960 |", views[2]);
 	}
 
@@ -118,10 +99,10 @@ public class PlayTests
 	{
 		string[] views = PlayFromMap(14, Settle, "screen", "drag 2,0 2,1 2,2", "wait 3", "screen");
 
-		Assert.Equal(new[] { "R~", "R~", "R", "O", "P" }, Grid(views[0])[2]);
-		Assert.Equal("R~", Grid(views[0])[4][2]);
+		Assert.Equal(new[] { "R~", "R~", "R", "O", "P" }, HostRun.Grid(views[0])[2]);
+		Assert.Equal("R~", HostRun.Grid(views[0])[4][2]);
 		Assert.Contains("goals: BlinkingTile 0/3, Red 0/3, score 0/300", views[0]);
-		Assert.Equal("B~", Grid(views[1])[4][2]);
+		Assert.Equal("B~", HostRun.Grid(views[1])[4][2]);
 		Assert.Contains("goals: BlinkingTile 2/3, Red 3/3, score 300/300", views[1]);
 	}
 
@@ -130,8 +111,8 @@ public class PlayTests
 	{
 		string[] views = PlayFromMap(5, Enumerable.Repeat(new[] { "wait 0.25", "screen" }, 36).SelectMany(c => c).ToArray());
 		int message = Array.FindIndex(views, v => v.Contains("text Message: No moves left. Shuffling!"));
-		string[][] before = Grid(views[message]);
-		string[][] after = Grid(views[views.Length - 1]);
+		string[][] before = HostRun.Grid(views[message]);
+		string[][] after = HostRun.Grid(views[views.Length - 1]);
 
 		Assert.True(message > 0);
 		Assert.Equal(new[] { "R", "R", "B", "B" }, before[0]);
@@ -195,7 +176,7 @@ public class PlayTests
 			Commands.Run(command);
 		}
 		Assert.DoesNotContain("Error:", output.ToString());
-		return Views(output.ToString());
+		return HostRun.Views(output.ToString());
 	}
 
 	static readonly TileColors[] FileColours = { TileColors.Orange, TileColors.None, TileColors.Red, TileColors.Purple, TileColors.Green, TileColors.Blue };
@@ -284,20 +265,20 @@ public class PlayTests
 	public void BlockersLoseAHitPerNeighbouringTileTrapsComeOffOneAMoveAndSpreadersGrowOnlyAfterAMoveThatBrokeNone()
 	{
 		string blockers = PlayHere(8, "drag 3,0 3,1 3,2 3,3 3,4", "wait 3", "screen")[0];
-		Assert.Equal(new[] { "O", "X1", "X2", "X3", "X4" }, Grid(blockers)[4]);
+		Assert.Equal(new[] { "O", "X1", "X2", "X3", "X4" }, HostRun.Grid(blockers)[4]);
 		Assert.Contains("goals: BlockerBreakTile 1/5, score 630/500", blockers);
 
 		string[] trapped = PlayHere(9, "drag 2,0 2,1 2,2 2,3", "wait 3", "screen", "drag 2,0 2,1 2,2 2,3", "wait 3", "screen");
-		Assert.Equal(new[] { "R", "R", "R@1", "R@2", "O" }, Grid(trapped[0])[2]);
+		Assert.Equal(new[] { "R", "R", "R@1", "R@2", "O" }, HostRun.Grid(trapped[0])[2]);
 		Assert.Contains("goals: TrappedTile 1/3", trapped[0]);
-		Assert.Equal(new[] { "R", "R", "R", "R@1", "O" }, Grid(trapped[1])[2]);
+		Assert.Equal(new[] { "R", "R", "R", "R@1", "O" }, HostRun.Grid(trapped[1])[2]);
 		Assert.Contains("goals: TrappedTile 2/3", trapped[1]);
 
 		string[] paws = PlayHere(10, "drag 0,0 0,1 0,2", "wait 3", "screen", "drag 2,0 2,1 2,2", "wait 3", "screen");
-		Assert.Equal(new[] { "S", "S" }, new[] { Grid(paws[0])[3][0], Grid(paws[0])[4][0] });
+		Assert.Equal(new[] { "S", "S" }, new[] { HostRun.Grid(paws[0])[3][0], HostRun.Grid(paws[0])[4][0] });
 		Assert.Contains("goals: SpreaderTile 0/2", paws[0]);
-		Assert.Equal("S", Grid(paws[1])[4][0]);
-		Assert.Equal(1, Grid(paws[1]).SelectMany(r => r).Count(t => t == "S"));
+		Assert.Equal("S", HostRun.Grid(paws[1])[4][0]);
+		Assert.Equal(1, HostRun.Grid(paws[1]).SelectMany(r => r).Count(t => t == "S"));
 		Assert.Contains("goals: SpreaderTile 1/2", paws[1]);
 	}
 
@@ -305,20 +286,20 @@ public class PlayTests
 	public void SootColourAndLinkedSpacesAndDropTilesBreakAndCountTowardTheirGoals()
 	{
 		string soot = PlayHere(11, "drag 2,0 2,1 2,2", "wait 3", "screen")[0];
-		Assert.DoesNotContain("/b", string.Join(" ", Grid(soot)[2]));
+		Assert.DoesNotContain("/b", string.Join(" ", HostRun.Grid(soot)[2]));
 		Assert.Contains("goals: BreakableSlot 3/5", soot);
 
 		string colours = PlayHere(12, "drag 4,0 4,1 4,2", "wait 3", "screen")[0];
-		Assert.Equal(new[] { "R", "B", "O", "P/cW", "G/cG" }, Grid(colours)[4]);
+		Assert.Equal(new[] { "R", "B", "O", "P/cW", "G/cG" }, HostRun.Grid(colours)[4]);
 		Assert.Contains("goals: ColorSlot 3/6", colours);
 
 		string linked = PlayHere(13, "drag 2,0 2,1 2,2", "wait 3", "screen")[0];
-		Assert.DoesNotContain("&", string.Join(" ", Grid(linked).SelectMany(r => r)));
-		Assert.Equal(new[] { "P/l", "O/l" }, Grid(linked)[3].Skip(3));
+		Assert.DoesNotContain("&", string.Join(" ", HostRun.Grid(linked).SelectMany(r => r)));
+		Assert.Equal(new[] { "P/l", "O/l" }, HostRun.Grid(linked)[3].Skip(3));
 		Assert.Contains("goals: LinkSlot 2/4, LinkTile 2/2", linked);
 
 		string drop = PlayHere(6, "drag 1,2 2,2 3,2 4,2", "wait 3", "screen")[0];
-		Assert.Equal(1, Grid(drop).SelectMany(r => r).Count(t => t == "D"));
+		Assert.Equal(1, HostRun.Grid(drop).SelectMany(r => r).Count(t => t == "D"));
 		Assert.Contains("goals: GoalTile 1/2", drop);
 	}
 
@@ -327,10 +308,10 @@ public class PlayTests
 	{
 		string[] views = PlayHere(15, "screen", "drag 2,2 2,1 2,0", "wait 3", "screen", "drag 5,6 5,7 5,8", "wait 3", "screen");
 
-		Assert.Equal("R-", Grid(views[0])[2][0]);
+		Assert.Equal("R-", HostRun.Grid(views[0])[2][0]);
 		Assert.Contains("Score 900 |", views[1]);
-		Assert.Equal(Grid(views[0])[3], Grid(views[1])[3]);
-		Assert.DoesNotContain("R|", string.Join(" ", Grid(views[2]).SelectMany(r => r)));
+		Assert.Equal(HostRun.Grid(views[0])[3], HostRun.Grid(views[1])[3]);
+		Assert.DoesNotContain("R|", string.Join(" ", HostRun.Grid(views[2]).SelectMany(r => r)));
 		Assert.Contains("Score 1800 |", views[2]);
 	}
 
@@ -338,11 +319,11 @@ public class PlayTests
 	public void ColourBombInAChainBreaksEveryTileOfTheChainColourAndTwoBombsClearTheBoard()
 	{
 		string[] colour = PlayHere(16, "drag 2,0 2,1 2,2", "wait 4", "screen");
-		Assert.DoesNotContain("R", string.Join(" ", Grid(colour[0]).SelectMany(r => r)));
-		Assert.Equal("*", Grid(colour[0])[3][3]);
+		Assert.DoesNotContain("R", string.Join(" ", HostRun.Grid(colour[0]).SelectMany(r => r)));
+		Assert.Equal("*", HostRun.Grid(colour[0])[3][3]);
 
 		string[] both = PlayHere(16, "drag 2,2 3,3", "wait 1.5", "screen");
 		Assert.Contains("Score 2300 |", both[0]);
-		Assert.DoesNotContain("*", string.Join(" ", Grid(both[0]).SelectMany(r => r)));
+		Assert.DoesNotContain("*", string.Join(" ", HostRun.Grid(both[0]).SelectMany(r => r)));
 	}
 }

@@ -21,23 +21,6 @@ public class SagaTests
 
 	static readonly string[] ToMap = { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3" };
 
-	/// <summary>What each "screen" command printed, in order.</summary>
-	static string[] Views(string output)
-	{
-		return output.Split("> screen\n").Skip(1).Select(v => v.Split("\n> ")[0]).ToArray();
-	}
-
-	/// <summary>A data folder whose save holds the progress that fill gives UserData.</summary>
-	static string DataWithSave(Action<UserData> fill)
-	{
-		string data = HostRun.NewDataFolder();
-		EngineLoop.Reset(data);
-		UserData.Instance.Reset();
-		fill(UserData.Instance);
-		UserData.Instance.Save(true);
-		return data;
-	}
-
 	static void SetLastLifeTime(DateTime time)
 	{
 		typeof(UserData).GetField("lastLifeTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(UserData.Instance, time.Ticks);
@@ -64,7 +47,7 @@ public class SagaTests
 	[Fact]
 	public void MapOpensOnTheChapterOfTheLastUnlockedLevelWithItsIconsAndStarsAndPansZoomsAndChangesChapter()
 	{
-		string data = DataWithSave(user =>
+		string data = HostRun.DataWithSave(user =>
 		{
 			user.lastLevelUnlocked = 14;
 			user.SetLevelStars(0, 3);
@@ -74,7 +57,7 @@ public class SagaTests
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "screen", "dragat 640 500 640 400 640 300", "wait 0.2", "screen", "wheel 0.1", "wait 0.2", "screen",
 			"tap ButtonPrevChapter", "wait 3", "screen", "tap ButtonNextChapter", "wait 3", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.DoesNotContain("Error:", output);
 		Assert.Contains("music: map_music_2 (playing)", views[0]);
@@ -94,12 +77,12 @@ public class SagaTests
 	[Fact]
 	public void UnlockedIconOpensThePromptWhereACompanionIsChosenAndPlayLoadsTheLevelWhileALockedIconDoesNothing()
 	{
-		string data = DataWithSave(user => user.lastLevelUnlocked = 2);
+		string data = HostRun.DataWithSave(user => user.lastLevelUnlocked = 2);
 		DownloadedLevel(data, 2, "<property name=\"TargetScore\" value=\"500\"/><property name=\"TargetColors\" value=\"Red,10,Blue,5\"/><property name=\"DisabledPowerups\" value=\"Teddy\"/>");
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "tap Level3", "wait 1", "screen", "tap Level2", "wait 4", "screen",
 			"tap CompanionTeddy", "wait 0.5", "screen", "wait 3", "tap CompanionMatilda", "wait 0.5", "screen", "wait 4", "tap ButtonPlay", "wait 3", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.DoesNotContain("Error:", output);
 		Assert.DoesNotContain("window LevelPlay", views[0]);
@@ -117,10 +100,10 @@ public class SagaTests
 	[Fact]
 	public void WithNoLivesAnUnlockedIconOpensTheLivesShopInsteadOfThePrompt()
 	{
-		string data = DataWithSave(user => user.AddLives(-5));
+		string data = HostRun.DataWithSave(user => user.AddLives(-5));
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "tap Level1", "wait 1", "screen" }).ToArray());
-		string view = Views(output)[0];
+		string view = HostRun.Views(output)[0];
 
 		Assert.Contains("window BuyLifes (top)", view);
 		Assert.Contains("text BuyMore: You have no lives left", view);
@@ -130,14 +113,14 @@ public class SagaTests
 	[Fact]
 	public void WinningTheLastUnlockedLevelUnlocksTheNextWithItsAnimationAndPromptAndCrossesIntoTheNextChapter()
 	{
-		string data = DataWithSave(user => user.lastLevelUnlocked = 11);
+		string data = HostRun.DataWithSave(user => user.lastLevelUnlocked = 11);
 		DownloadedLevel(data, 11, "<property name=\"TargetScore\" value=\"10\"/>");
 		DownloadedLevel(data, 12, "<property name=\"TargetScore\" value=\"10\"/>");
 		string[] win = { "wait 4", "tap ButtonPlay", "wait 4", "drag 0,0 0,1 0,2", "wait 10", "tap ButtonContinue" };
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "tap Level11" }).Concat(win).Concat(new[] { "wait 1", "screen", "wait 4", "screen" })
 			.Concat(win).Concat(new[] { "wait 3", "tap ButtonContinue", "wait 3", "screen", "wait 12", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.Contains("11 unlocked 1*, 12 current", views[0]);
 		Assert.Contains("avatar at level 11, unlocking level 12", views[0]);
@@ -152,14 +135,14 @@ public class SagaTests
 	[Fact]
 	public void LivesAndCountdownFollowTheSaveAndTheLivesButtonOpensBuyLifesThenTheStoreOnTheLivesTab()
 	{
-		string data = DataWithSave(user =>
+		string data = HostRun.DataWithSave(user =>
 		{
 			user.AddLives(-3);
 			SetLastLifeTime(DateTime.Now.AddMinutes(-30));
 		});
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "screen", "tap ButtonLives", "wait 1", "screen", "tap ButtonBuy", "wait 1", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.DoesNotContain("Error:", output);
 		Assert.Matches(@"stars 0, lives 3, next life (20:00|19:[0-5]\d)\n", views[0]);
@@ -189,7 +172,7 @@ public class SagaTests
 	[Fact]
 	public void ButterfliesButtonShowsTheNextStarRewardAndTheTotalStars()
 	{
-		string data = DataWithSave(user =>
+		string data = HostRun.DataWithSave(user =>
 		{
 			user.lastLevelUnlocked = 4;
 			user.SetLevelStars(0, 3);
@@ -198,7 +181,7 @@ public class SagaTests
 		});
 
 		string output = HostRun.Run(data, ToMap.Concat(new[] { "tap ButtonButterflies", "wait 1", "screen" }).ToArray());
-		string view = Views(output)[0];
+		string view = HostRun.Views(output)[0];
 
 		Assert.Contains("window RewardInfo (top)", view);
 		Assert.Contains("text TextRewardObjective: Collect 60 stars for the / next reward.", view);
@@ -210,7 +193,7 @@ public class SagaTests
 	{
 		string output = HostRun.Run(HostRun.NewDataFolder(), ToMap.Concat(new[] { "wait 10", "tap ButtonOptions", "wait 1", "tap Sound", "tap Music", "wait 1", "screen",
 			"tap Home", "wait 3", "screen" }).ToArray());
-		string[] views = Views(output);
+		string[] views = HostRun.Views(output);
 
 		Assert.DoesNotContain("Error:", output);
 		Assert.Contains("button Sound: Sound off", views[0]);

@@ -7,30 +7,21 @@ using Xunit;
 /// </summary>
 public class SoundTests
 {
-	static string[] Views(string data, params string[] commands)
+	/// <summary>From the start to level 7 (unlocked in the save), then the commands.</summary>
+	static string[] PlayLevelSeven(params string[] commands)
 	{
-		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level7", "wait 4", "tap ButtonPlay", "wait 6", "screen" }
+		string output = HostRun.Run(HostRun.DataWithSave(saved => saved.lastLevelUnlocked = 7), new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level7", "wait 4", "tap ButtonPlay", "wait 6", "screen" }
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
-		return output.Split("> screen\n").Skip(1).ToArray();
-	}
-
-	static string Save()
-	{
-		string data = HostRun.NewDataFolder();
-		UnityEngine.EngineLoop.Reset(data);
-		UserData.Instance.Reset();
-		UserData.Instance.lastLevelUnlocked = 7;
-		UserData.Instance.Save(true);
-		return data;
+		return HostRun.Views(output);
 	}
 
 	[Fact]
 	public void PlayLoseAndWinEachHaveTheirMusic()
 	{
-		string[] lost = Views(Save(), "drag 5,0 5,1 5,2", "wait 2", "drag 5,3 5,4 5,5", "wait 2", "drag 5,0 5,1 5,2", "wait 6", "screen",
+		string[] lost = PlayLevelSeven("drag 5,0 5,1 5,2", "wait 2", "drag 5,3 5,4 5,5", "wait 2", "drag 5,0 5,1 5,2", "wait 6", "screen",
 			"tap ButtonOk", "wait 1", "screen");
-		string[] won = Views(Save(), "drag 5,0 5,1 5,2 5,3 5,4 5,5", "wait 12", "screen");
+		string[] won = PlayLevelSeven("drag 5,0 5,1 5,2 5,3 5,4 5,5", "wait 12", "screen");
 
 		Assert.Contains("music: game_music (playing)", lost[0]);
 		Assert.Contains("music: lose_music", lost[1]);
@@ -43,7 +34,7 @@ public class SoundTests
 	{
 		string output = HostRun.Run(HostRun.NewDataFolder(), "wait 2", "tap Continue", "wait 7", "tap Options", "screen", "wait 1",
 			"tap Sound", "wait 2", "tap HowToPlay", "screen");
-		string[] views = output.Split("> screen\n").Skip(1).ToArray();
+		string[] views = HostRun.Views(output);
 
 		Assert.Contains("sounds: button_sfx", views[0]);
 		Assert.Contains("button Sound: Sound off", views[1]);

@@ -22,7 +22,7 @@ public class StoreTests
 			Assert.Contains("No network connection", output);
 			return;
 		}
-		string[] views = output.Split("> screen").Skip(1).ToArray();
+		string[] views = HostRun.Views(output);
 		Assert.Contains("window StoreMenu (top)", views[0]);
 		Assert.Contains("button StoreButton1: 0.99 $", views[0]);
 		Assert.Contains("button TabMoves: 0", views[0]);

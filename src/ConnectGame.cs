@@ -109,7 +109,11 @@ public class ConnectGame : BaseBoard
     IEnumerator DelayedScaleIGM()
     {
         yield return new WaitForEndOfFrame();
-        (Singleton<UIManager>.Instance.GetCurrentWindow() as InGameMenu)?.ForceScale();
+        InGameMenu menu = Singleton<UIManager>.Instance.GetCurrentWindow() as InGameMenu;
+        if (menu != null)
+        {
+            menu.ForceScale();
+        }
     }
 
     public override void LoadLevel()

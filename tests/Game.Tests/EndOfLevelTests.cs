@@ -44,7 +44,7 @@ public class EndOfLevelTests
 	/// </summary>
 	static string[] PlayFromMap(string data, int level, params string[] commands)
 	{
-		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level" + level, "wait 4", "tap ButtonPlay", "wait 6" }
+		string output = HostRun.Run(data, HostRun.ToLevel(level).Append("wait 6")
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
 		return HostRun.Views(output).Append(output).ToArray();

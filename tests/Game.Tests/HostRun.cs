@@ -38,6 +38,12 @@ public static class HostRun
 		}
 	}
 
+	/// <summary>The commands that take a player from the start to level n's board (unlocked in the save).</summary>
+	public static string[] ToLevel(int level)
+	{
+		return new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level" + level, "wait 4", "tap ButtonPlay" };
+	}
+
 	/// <summary>What each "screen" command printed, in order.</summary>
 	public static string[] Views(string output)
 	{

@@ -27,7 +27,7 @@ public class PlayTests
 	static string[] PlayFromMap(int level, params string[] commands)
 	{
 		string data = HostRun.DataWithSave(saved => saved.lastLevelUnlocked = level);
-		string output = HostRun.Run(data, new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level" + level, "wait 4", "tap ButtonPlay" }
+		string output = HostRun.Run(data, HostRun.ToLevel(level)
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
 		string[] views = HostRun.Views(output);

@@ -10,7 +10,7 @@ public class SoundTests
 	/// <summary>From the start to level 7 (unlocked in the save), then the commands.</summary>
 	static string[] PlayLevelSeven(params string[] commands)
 	{
-		string output = HostRun.Run(HostRun.DataWithSave(saved => saved.lastLevelUnlocked = 7), new[] { "wait 2", "tap Continue", "wait 7", "tap Play", "wait 3", "tap Level7", "wait 4", "tap ButtonPlay", "wait 6", "screen" }
+		string output = HostRun.Run(HostRun.DataWithSave(saved => saved.lastLevelUnlocked = 7), HostRun.ToLevel(7).Concat(new[] { "wait 6", "screen" })
 			.Concat(commands).ToArray());
 		Assert.DoesNotContain("Error:", output);
 		return HostRun.Views(output);

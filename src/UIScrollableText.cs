@@ -196,7 +196,7 @@ public class UIScrollableText : UIInteractiveWindow
         if (my_raycast.collider != null && my_raycast.collider.gameObject != null )
         {
             // The bar reacts to a release, the bubble to a press.
-            if (my_raycast.collider.gameObject == scrollBar && e.type == UIInputEvent.POINTER_UP_EVENT)
+            if (my_raycast.collider.gameObject == scrollBar && e.type == UIInputEvent.POINTER_CLICK_EVENT)
             {
                 JumpToBubble(e);
                 click_on_bar = true;

@@ -68,7 +68,7 @@ public class IntroTests : IDisposable
 	{
 		string data = HostRun.NewDataFolder();
 		string output = HostRun.Run(data, ToMainMenu.Concat(new[] { "tap Options", "wait 1", "tap Sound", "tap Music", "wait 1", "screen",
-			"tap HowToPlay", "wait 1", "screen", "dragat 640 200 640 700", "wait 1", "screen", "tap Close", "wait 1",
+			"tap HowToPlay", "wait 1", "screen", "dragat 640 200 640 700", "wait 1", "screen", "tapat 1103 200", "wait 1", "screen", "tap Close", "wait 1",
 			"tap About", "wait 1", "screen", "tap Terms", "wait 1", "tap Yes", "wait 1", "screen" }).ToArray());
 		string[] views = HostRun.Views(output);
 
@@ -78,11 +78,12 @@ public class IntroTests : IDisposable
 		Assert.Contains("text Text10: Earn up to three stars on / every level to unlock / rewards.", views[1]);
 		Assert.Contains("scrolled to 6.39", views[1]);
 		Assert.Contains("scrolled to 14.49", views[2]);
-		Assert.Contains("window About (top)\n  text Title: Connect the Tiles\n  text Version: Version ", views[3]);
-		Assert.Contains("button Terms: Terms of use", views[3]);
+		Assert.Contains("scrolled to 34.25", views[3]);
+		Assert.Contains("window About (top)\n  text Title: Connect the Tiles\n  text Version: Version ", views[4]);
+		Assert.Contains("button Terms: Terms of use", views[4]);
 		Assert.Contains("OpenURL: http://terms.publisher.example\n", output);
-		Assert.Contains("window About (top)", views[4]);
-		Assert.DoesNotContain("SureExit", views[4]);
+		Assert.Contains("window About (top)", views[5]);
+		Assert.DoesNotContain("SureExit", views[5]);
 
 		string second = HostRun.Run(data, "wait 7", "tap Options", "wait 1", "screen");
 		Assert.Contains("button Sound: Sound off\n  button Music: Music off", second);

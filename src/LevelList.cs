@@ -146,6 +146,10 @@ public class LevelList : MonoBehaviour {
 
 		saga_chapter_animation = false;
 
+		// Past the last level no chapter holds the new level (Levels falls back to chapter 0), so
+		// there is no icon to unlock.
+		if(UserData.Instance.lastLevelUnlocked > icons[icons.Count - 1].levelNum) GlobalVars.unlockNextLevelAnim = false;
+
 		if(GlobalVars.unlockNextLevelAnim && UserData.Instance.lastLevelUnlocked > 1) {
 			// Index of the newly unlocked level within this chapter; it assumes this chapter holds
 			// that level and that level numbers run on without gaps. Example: first level 21, last

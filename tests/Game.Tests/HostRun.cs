@@ -59,12 +59,13 @@ public static class HostRun
 			.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()).ToArray();
 	}
 
-	/// <summary>A new data folder whose save holds what fill gives UserData, written by UserData itself.</summary>
+	/// <summary>A new data folder whose save (level 1 unlocked, then what fill gives UserData) is written by UserData itself.</summary>
 	public static string DataWithSave(Action<UserData> fill)
 	{
 		string data = NewDataFolder();
 		EngineLoop.Reset(data);
 		UserData.Instance.Reset();
+		UserData.Instance.lastLevelUnlocked = 1;
 		fill(UserData.Instance);
 		UserData.Instance.Save(true);
 		return data;

@@ -130,6 +130,13 @@ public class SagaTests
 		Assert.Contains("levels: 13 current, 14 locked", views[2]);
 		Assert.Contains("music: map_music_2 (playing)", views[2]);
 		Assert.Contains("text TextLevelName: Level 13", views[3]);
+
+		// The last level unlocks no icon: the map opens with its menu, and level 24 shows as won.
+		string lastData = HostRun.DataWithSave(user => user.lastLevelUnlocked = 24);
+		DownloadedLevel(lastData, 24, "<property name=\"TargetScore\" value=\"10\"/>");
+		string last = HostRun.Run(lastData, ToMap.Concat(new[] { "tap Level24" }).Concat(win).Concat(new[] { "wait 3", "tap ButtonNextChapter", "wait 3", "screen" }).ToArray());
+		Assert.DoesNotContain("Error:", last);
+		Assert.Contains("23 unlocked, 24 unlocked 1*\n  stars 1, lives 5, next life full\nwindow SagaMenu (top)", HostRun.Views(last)[0]);
 	}
 
 	[Fact]

@@ -1453,9 +1453,7 @@ public abstract class BaseBoard : MonoBehaviour
 		
 		///////////////////////////
 		//play sound of tile destroy
-		int random_sound = AudioManager.SoundList.tile_removed_sfx.Length - 1;
-		// Random.Range with int bounds excludes its upper bound, so the last clip in the list is
-		// never chosen.
+		int random_sound = AudioManager.SoundList.tile_removed_sfx.Length;
 		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_removed_sfx[UnityEngine.Random.Range(0, random_sound)], false);  
 		//////////////////////////
 	}

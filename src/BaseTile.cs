@@ -313,9 +313,8 @@ public abstract class BaseTile : BoardObject {
 	public virtual void UpdateTileVisuals() {}
 
 	IEnumerator Bounce() {
-		// Random.Range with ints excludes the top value, so the last sound in the list is never
-		// picked.
-		int maxSize = AudioManager.SoundList.tile_fall_sfx.Length - 1;
+		// Random.Range with ints excludes the top value, so the list length picks any sound.
+		int maxSize = AudioManager.SoundList.tile_fall_sfx.Length;
 		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_fall_sfx[(int)Random.Range(0, maxSize)]);
 
 		Vector3 newPos = transform.localPosition + Vector3.up * bounceHeight;

@@ -38,9 +38,9 @@ public class BlinkingTile : NormalTile
 		blinkColors[1] = colorTwo;
 
 		TileColor = blinkColors[curColor];
-		// Frame 4 is taken as the finished sprite, so each frame array needs at least five
-		// entries.
-		GetComponent<SpriteRenderer>().sprite = colorChangeFrames[(int)blinkColors[curColor]-1][4];
+		// The last frame is the finished sprite, as in ChangeColors.
+		Sprite[] frames = colorChangeFrames[(int)blinkColors[curColor]-1];
+		GetComponent<SpriteRenderer>().sprite = frames[frames.Length - 1];
 
 		int nextColor = curColor + 1;
 		if (nextColor == blinkColors.Length)

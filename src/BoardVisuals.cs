@@ -450,7 +450,8 @@ public class BoardVisuals : MonoBehaviour
 
 			// magnified_time counts down by frame time, so this only animates when called every
 			// frame. Above 0.7 the scale is (1.7 - t) x 1.5, for example 1.05 at t = 1, reaching
-			// 1.5 at 0.7. It holds at 1.5 down to 0.3, and below that it is (1 - t) x 1.5.
+			// 1.5 at 0.7. It holds at 1.5 down to 0.3, and below that it is (0.7 + t) x 1.5, back
+			// to 1.05 at 0.
 			if (levelData.loseConditionMoves.magnified_time > 0 && !levelData.CheckWinCondition()) {
 
 				float magnifyVar = 1.5f;
@@ -460,7 +461,7 @@ public class BoardVisuals : MonoBehaviour
 				}
 
 				if (levelData.loseConditionMoves.magnified_time < (0.3f)) {
-					magnifyVar = (1 - (levelData.loseConditionMoves.magnified_time)) * (1.5f);
+					magnifyVar = (1 - (0.3f - levelData.loseConditionMoves.magnified_time)) * (1.5f);
 				}
 
 				moveDisplayPortrait.gameObject.transform.localScale = Vector3.one * magnifyVar;

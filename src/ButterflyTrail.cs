@@ -35,8 +35,8 @@ public class ButterflyTrail : MonoBehaviour {
 		flashParticles.enableEmission = false;
 		dropEmitter.enableEmission = false;
 		
-		// Fraction of the starting distance at which the burst fires, picked per instance so
-		// trails do not burst together.
+		// Distance from the target at which the burst fires, picked per instance so trails do not
+		// burst together.
 		burstDistance = Random.Range(burstDistanceMin, burstDistanceMax);
 		
 		explode = false;
@@ -64,7 +64,7 @@ public class ButterflyTrail : MonoBehaviour {
         dropEmitter.startLifetime = travelTime * (curDistance/initialDistance) + 0.15f;
 
         // explode is cleared after the burst, so it fires at most once per flight.
-        if (curDistance/initialDistance < burstDistance && explode)
+        if (curDistance < burstDistance && explode)
         {
 			explosionParticles.enableEmission = true;
 			explosionParticles.Emit(30);

@@ -1829,8 +1829,12 @@ public class ConnectGame : BaseBoard
                 for (int i = 0; i < numToSpawn; i++)
                 {
                     Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.free_fall_move_decrease_sfx, false);
-                    SpawnArrow(tiles[i]);
-                    // Each arrow uses up one move, and that is what ends the loop.
+                    if (i < tiles.Count)
+                    {
+                        SpawnArrow(tiles[i]);
+                    }
+                    // Each move left uses one up, with or without a tile for its arrow, and that
+                    // is what ends the loop.
                     levelData.loseConditionMoves.RegisterMove();
                     yield return new WaitForSeconds(freeFallTileDelay);
 
@@ -1937,7 +1941,8 @@ public class ConnectGame : BaseBoard
 
     /// <summary>
     /// Picks count different NormalTile cells (exact type) with no effect attached. From a random
-    /// cell it scans forward row by row, wrapping around, so at least count such tiles must exist.
+    /// cell it scans forward row by row, wrapping around; a board with fewer such tiles gives them
+    /// all.
     /// </summary>
     List<BaseTile> GetRandomLineDestroyCandidates(int count)
     {
@@ -1946,8 +1951,13 @@ public class ConnectGame : BaseBoard
         {
             int r = UnityEngine.Random.Range(0, board.Rows);
             int c = UnityEngine.Random.Range(0, board.Cols);
+            int scanned = 0;
             while (board[r, c] == null || board[r, c].attachedEffect != null || board[r, c].GetType() != typeof(NormalTile) || list.Contains(board[r, c]))
             {
+                if (++scanned > board.Rows * board.Cols)
+                {
+                    return list;
+                }
                 c++;
                 if (c == board.Cols)
                 {

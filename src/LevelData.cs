@@ -99,6 +99,14 @@ public class LevelData {
     	tutorialSteps = null;
     	currentTutorialStep = 0;
     	winConditionsTiles.Clear();
+    	winConditionScore = null;
+    	loseConditionMoves = new LoseConditionMoves();
+    	loseConditionTime = new LoseConditionTime();
+    	starMilestones = new int[] { 1000, 2000, 3000 };
+    	enableLasso = true;
+    	disabledPowerups = new List<string>();
+    	fixedMousePowerup = string.Empty;
+    	defaultMousePowerup = string.Empty;
     	attempts = 0;
     }
     

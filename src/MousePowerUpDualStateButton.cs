@@ -218,9 +218,9 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 		if(fond == null){
 			fond = transform.Find("MouseIcon/PowerFond").GetComponent<SpriteRenderer>();
 		}
-		// If MouseIcon is inactive, icon falls back to PowerupIcon, so icon and gray_icon can then
-		// be the same object.
-		if(icon == null || !icon.active){
+		// If MouseIcon is inactive at the first lookup, icon falls back to PowerupIcon, so icon and
+		// gray_icon can then be the same object.
+		if(gray_icon == null && (icon == null || !icon.active)){
 			icon = transform.FindChild("PowerupIcon").gameObject;
 		}
 		gray_icon = transform.FindChild("PowerupIcon").gameObject;

@@ -351,10 +351,10 @@ public class PowerupManager
 
     public List<Powerup> GetVisiblePowerups()
     {
-        if (selectedPowerup != null)
+        // The selection is added once, however many menus ask, until SetFixedPowerups clears the
+        // list.
+        if (selectedPowerup != null && !activePowerupList.Contains(selectedPowerup))
         {
-            // Adds the selection on every call, so repeated calls append it more than once until
-            // SetFixedPowerups clears the list.
             activePowerupList.Add(selectedPowerup);
         }
         

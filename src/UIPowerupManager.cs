@@ -67,7 +67,7 @@ public class UIPowerupManager : MonoBehaviour
 	{
 		for(int i = 0 ; i < powerupsNo; i++)
 		{
-			if(uiPowerups[i] == null)
+			if(i >= uiPowerups.Length || uiPowerups[i] == null)
 				continue;
 			if(uiPowerups[i].powerupId == type)
 			{

@@ -36,9 +36,8 @@ public class WinConditionTiles : WinCondition
 
     public void OnTileSpawned(BoardObject t)
     {
-		// With a normal-tile goal every spawned tile of the colour raises the total, whatever its
-		// type.
-		if(tileType == typeof(NormalTile) || t.GetType() == tileType)
+		// Spawned tiles raise the total only when OnTileDestroyed would count them.
+		if((tileType == typeof(NormalTile) && t.GetType() == typeof(BlinkingTile)) || t.GetType() == tileType)
 		{
 			if(tileColor == TileColors.Dont_Care || ((t is BaseTile) && tileColor == ((BaseTile)t).TileColor))
             {

@@ -98,6 +98,17 @@ public class EndOfLevelTests
 		Assert.Equal(stars, saved.GetLevelStars(6));
 		Assert.Equal(8, saved.lastLevelUnlocked);
 		Assert.Equal(2, saved.GetPowerups()[(int)Powerup.Types.AddMoves]);
+
+		// Three plain tiles and four moves left: the arrows go to the tiles there are, and every
+		// move left is still used up.
+		string small = DataWithSave(1, 5);
+		string Layer(string name, string top) => "<layer name=\"" + name + "\" width=\"3\" height=\"3\"><data>\n" + top + "\n0,0,0\n0,0,0\n</data></layer>";
+		Directory.CreateDirectory(Path.Combine(small, "levels", "normal"));
+		File.WriteAllText(Path.Combine(small, "levels", "normal", "Level01.xml"), "<map width=\"3\" height=\"3\"><properties><property name=\"TargetScore\" value=\"10\"/>"
+			+ "<property name=\"NumMoves\" value=\"5\"/><property name=\"TileSpawnRule\" value=\"O|O|O\"/></properties>" + Layer("Slots", "18,18,18") + Layer("Tiles", "1,1,1") + Layer("Specials", "0,0,0") + "</map>");
+		string won = PlayFromMap(small, 1, "drag 0,0 0,1 0,2", "wait 12", "screen")[0];
+		Assert.Contains("hud: Moves 0 | Score ", won);
+		Assert.Contains("window LevelComplete (top)", won);
 	}
 
 	[Fact]
@@ -264,6 +275,7 @@ public class EndOfLevelTests
 		Board board = game.board;
 		TextMesh shown = game.boardVisuals.powerupMenuLandscape.GetUiPowerUp(companion).transform.Find("PowerupCount").GetComponent<TextMesh>();
 		Assert.Equal("1", shown.text);
+		Assert.Equal(new[] { Powerup.Types.ButterflyTile, Powerup.Types.WishMagicTile, companion }, PowerupManager.Instance.GetVisiblePowerups().Select(p => p.Type));
 		BaseTile[,] before = new BaseTile[6, 6];
 		for(int r = 0; r < 6; r++)
 		{

@@ -29,12 +29,13 @@ public static class HostRun
 			string errors = null;
 			host.ErrorDataReceived += (sender, e) => errors += e.Data;
 			host.BeginErrorReadLine();
-			string output = host.StandardOutput.ReadToEnd();
+			// A host that hangs is killed, so the test fails on what it printed instead of waiting.
+			System.Threading.Tasks.Task<string> output = host.StandardOutput.ReadToEndAsync();
 			if(!host.WaitForExit(120000))
 			{
 				host.Kill();
 			}
-			return output + errors;
+			return output.Result + errors;
 		}
 	}
 

@@ -8,14 +8,14 @@ public class AmbientLight : MonoBehaviour
 {
     public Color ambientLightColor;
 
-	private Color _ambientLight = Color.black;
+	private Color? _ambientLight;
 	
 	private void Update()
 	{
 		if (_ambientLight != ambientLightColor)
 		{
 		    _ambientLight = ambientLightColor;
-            RenderSettings.ambientLight = _ambientLight;
+            RenderSettings.ambientLight = ambientLightColor;
 		}
 	}
 }

@@ -102,7 +102,7 @@ public class AudioManager : Singleton<AudioManager>
         if (sfxEnabled)
         {
             // Passing force plays the effect past the cap but still adds it to the pool.
-            if (Clips.Count <= SoundPoolMaxSize || force)
+            if (Clips.Count < SoundPoolMaxSize || force)
             {
                 Clips.Add(clip);
                 // Each call plays on a temporary object at the origin, so effects overlap instead

@@ -11,6 +11,7 @@ public class Birds : MonoBehaviour
 	private int horizontalDirection = 1; 
 	public int verticalChangeInterval = 50; 
 	public int birdStartDelay;
+	private int maxStartDelay;
 
     public float flyZoneStartX;
     public float flyZoneBotomY;
@@ -26,7 +27,8 @@ public class Birds : MonoBehaviour
 	{
 		birdDelayCounter = 0;
 		horizontalSpeed = hSpeedAscending; 
-		birdStartDelay = Random.Range (0, birdStartDelay); 
+		maxStartDelay = birdStartDelay;
+		birdStartDelay = Random.Range (0, maxStartDelay); 
 	}
 
 	// Update is called once per frame
@@ -60,7 +62,7 @@ public class Birds : MonoBehaviour
 		if( birdPositon.x > flyZoneEndX){
 			birdPositon.x = flyZoneStartX;
 			birdDelayCounter = 0;
-			birdStartDelay = Random.Range (0, birdStartDelay);
+			birdStartDelay = Random.Range (0, maxStartDelay);
 		}
         birdPositon.y += horizontalSpeed * Time.deltaTime * horizontalDirection;
 

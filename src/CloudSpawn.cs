@@ -152,7 +152,7 @@ public class CloudSpawn : MonoBehaviour
         iTween.ColorTo(this.gameObject, iTween.Hash("color", transparency, "time", transitionOutTime, "easetype", transitionOutType));
         
         // call show powers
-        StartCoroutine( ShowPowers( transitionInTime ) );
+        StartCoroutine( ShowPowers( transitionOutTime ) );
 
         if ( particles != null )
         {

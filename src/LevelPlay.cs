@@ -426,7 +426,9 @@ public class LevelPlay : UIInteractiveWindow {
 
 	public override void StartClosing() {
 		// Cameras are hidden and the helper buttons disabled before the base close runs, so
-		// per-button camera views do not linger over the closing transition.
+		// per-button camera views do not linger over the closing transition; a ShowCameras still
+		// waiting from Start is dropped.
+		CancelInvoke("ShowCameras");
 		HideCameras();
 
 		powerupButtons[0].gameObject.SetActive(false);

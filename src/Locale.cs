@@ -102,14 +102,14 @@ public class Locale
 						string key = text.Attributes.GetNamedItem("key").Value;
 						string value = text.Attributes.GetNamedItem("value").Value;
 
-						value.Replace("&#xA;","\n");
-						value.Replace("&#xD;","\r");
-						value.Replace("&#x9;","\t");
-						value.Replace("&quot","\"");
-						value.Replace("&apos;","'");
-						value.Replace("&lt;","<");
-						value.Replace("&gt;",">");
-						value.Replace("&amp;","&");
+						value = value.Replace("&#xA;","\n");
+						value = value.Replace("&#xD;","\r");
+						value = value.Replace("&#x9;","\t");
+						value = value.Replace("&quot;","\"");
+						value = value.Replace("&apos;","'");
+						value = value.Replace("&lt;","<");
+						value = value.Replace("&gt;",">");
+						value = value.Replace("&amp;","&");
 
 						if (texts.ContainsKey(key))
 						{
@@ -163,7 +163,7 @@ public class Locale
 			fontName = "Fonts/MYingHeiC-Bold-Big5HKSCS"; 
 			break;
 		default:
-			fontName = "Fonts/Fonts/GRD65__Ug";
+			fontName = "Fonts/GRD65__U";
 			break;
 		}
 

@@ -167,8 +167,10 @@ public class TutorialMask : MonoBehaviour
 		FadeOut ();
 		
 		// Holes are destroyed only after the 0.2 s fade has finished, so they fade out with the
-		// dim mask.
-		StartCoroutine(CallActionDelayed(() => {RemoveAllHoles(); }, 0.2f));
+		// dim mask. They leave the list now, so a step activated meanwhile keeps its own holes.
+		List<TutorialMaskHole> fadingHoles = holes;
+		holes = new List<TutorialMaskHole> ();
+		StartCoroutine(CallActionDelayed(() => { fadingHoles.ForEach(hole => { if ( hole != null ) Destroy(hole.gameObject); }); }, 0.2f));
 	}
 
 	private System.Collections.IEnumerator CallActionDelayed(Action action, float time)

@@ -30,7 +30,7 @@ public class UIButton : MonoBehaviour {
 		if(down)
 		{
 			down = false;
-			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x -0.1f,gameObject.transform.localScale.x -0.1f, 1);
+			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x -0.1f,gameObject.transform.localScale.y -0.1f, 1);
 			SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();
 			if(sr != null){
 				if(upSprite != null){
@@ -53,7 +53,7 @@ public class UIButton : MonoBehaviour {
 	{
 		if(!down){
 			down = true;
-			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x +0.1f,gameObject.transform.localScale.x +0.1f, 1);
+			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x +0.1f,gameObject.transform.localScale.y +0.1f, 1);
 			SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();
 			if(sr != null){
 				if(downSprite != null){
@@ -70,7 +70,7 @@ public class UIButton : MonoBehaviour {
 	{
 		if(down){
 			down = false;
-			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x -0.1f,gameObject.transform.localScale.x -0.1f, 1);
+			gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x -0.1f,gameObject.transform.localScale.y -0.1f, 1);
 			SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();
 			if(sr != null){
 				if(upSprite != null){

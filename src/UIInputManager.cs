@@ -334,7 +334,7 @@ public class UIInputManager : Singleton<UIInputManager>
 	}
 	
 	/// <summary>
-	/// Removes one event and clears its flag. For the up type, the flag is set again if another up
+	/// Removes one event and clears its flag; the flag is set again if another event of that type
 	/// is left.
 	/// </summary>
 	public void ConsumeEvent( UIInputEvent e )
@@ -356,7 +356,7 @@ public class UIInputManager : Singleton<UIInputManager>
 				downEvent = false;
 				if( events.Find( delegate(UIInputEvent ev) {return ev.type == event_type;}) != null)
 				{
-					upEvent = true;
+					downEvent = true;
 				}
 				break;
 				
@@ -364,7 +364,7 @@ public class UIInputManager : Singleton<UIInputManager>
 				clickEvent = false;
 				if( events.Find( delegate(UIInputEvent ev) {return ev.type == event_type;}) != null)
 				{
-					upEvent = true;
+					clickEvent = true;
 				}
 				break;
 				
@@ -372,7 +372,7 @@ public class UIInputManager : Singleton<UIInputManager>
 				dragEvent = false;
 				if( events.Find( delegate(UIInputEvent ev) {return ev.type == event_type;}) != null)
 				{
-					upEvent = true;
+					dragEvent = true;
 				}
 				break;
 			
@@ -380,7 +380,7 @@ public class UIInputManager : Singleton<UIInputManager>
 				zoomEvent = false;
 				if( events.Find( delegate(UIInputEvent ev) {return ev.type == event_type;}) != null)
 				{
-					upEvent = true;
+					zoomEvent = true;
 				}
 				break;
 		}

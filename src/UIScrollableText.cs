@@ -126,6 +126,7 @@ public class UIScrollableText : UIInteractiveWindow
                                                             transform.position.y - height / 2 + GetTextHeight(),
                                                             textContainer.transform.position.z);
                     }
+                    text_max_y = textContainer.transform.position.y;
                     if (text_max_y < (transform.position.y + height / 2))
                     {
                         textContainer.transform.position = new Vector3(textContainer.transform.position.x,

@@ -57,10 +57,9 @@ public class UITextButton : UIButton
         if (down)
         {
             down = false;
-            // The y scale is derived from x as well, so a non-uniform button becomes uniform after
-            // the first press. The 0.1 step undoes the growth added in OnDown.
+            // The 0.1 step undoes the growth added in OnDown.
             gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x - 0.1f,
-                                                        gameObject.transform.localScale.x - 0.1f,
+                                                        gameObject.transform.localScale.y - 0.1f,
                                                         1);
 
             SpriteRenderer spriteRenderer = GetComponentInChildren<SpriteRenderer>();
@@ -89,7 +88,7 @@ public class UITextButton : UIButton
         {
             down = true;
             gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x + 0.1f,
-                                                        gameObject.transform.localScale.x + 0.1f,
+                                                        gameObject.transform.localScale.y + 0.1f,
                                                         1);
 
             SpriteRenderer spriteRenderer = GetComponentInChildren<SpriteRenderer>();
@@ -116,7 +115,7 @@ public class UITextButton : UIButton
         {
             down = false;
             gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x - 0.1f,
-                                                        gameObject.transform.localScale.x - 0.1f,
+                                                        gameObject.transform.localScale.y - 0.1f,
                                                         1);
 
             SpriteRenderer spriteRenderer = GetComponentInChildren<SpriteRenderer>();

@@ -151,7 +151,7 @@ public class UIWindow : UIWindowBase
 
 			particles.SetParticles(_particles, numParticles);
 
-            Destroy(particles, transitionOutTime);
+            Destroy(particles.gameObject, transitionOutTime);
         }
 
         if (scale)

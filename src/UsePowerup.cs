@@ -293,6 +293,8 @@ public class UsePowerup : UIInteractiveWindow
 		if( PowerupManager.Instance.GetLoseConditionPowerup().Count > 0 )
 		{
 			powerButton.SetText(usablePowerup.Count.ToString ());
+			// Leaves the buy state so the next frames do not start the closing again.
+			state = -1;
 
 			StartClosing( delegate()
 			{

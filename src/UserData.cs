@@ -703,6 +703,8 @@ public class UserData
 		if (numRewards > RewardManager.Instance.Rewards.Length)
 		{
 			Debug.LogWarning("Aborting... reward count mismatch: count in saveFile:" + numRewards + ", expected in code: " + RewardManager.Instance.Rewards.Length);
+            reader.Close();
+            stream.Close();
             
             Reset();
 
@@ -778,6 +780,18 @@ public class UserData
 
         uint crc = reader.ReadUInt32();
 
+        // The checksum covers the file from byte 8, as Save writes it.
+        if (crc != new Crc32().ComputeChecksum(File.ReadAllBytes(fullPath), sizeof(int) + sizeof(uint)))
+        {
+            Debug.LogWarning("[UserData.LoadSaveFile] CRC failed, resetting secondary user data");
+            reader.Close();
+            stream.Close();
+
+            uData.Reset();
+
+            return uData;
+        }
+
         uData.lastLevelUnlocked = reader.ReadInt32();
 
         uData.numLevels = reader.ReadInt32();
@@ -826,6 +840,8 @@ public class UserData
         if (uData.numRewards > RewardManager.Instance.Rewards.Length)
         {
             Debug.LogWarning("Aborting... reward count mismatch: count in saveFile:" + uData.numRewards + ", expected in code: " + RewardManager.Instance.Rewards.Length);
+            reader.Close();
+            stream.Close();
 
             uData.Reset();
 

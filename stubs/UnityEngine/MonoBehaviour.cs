@@ -63,5 +63,10 @@ namespace UnityEngine
 		{
 			EngineLoop.invokes.Add(new EngineLoop.Invocation(this, methodName, Time.now + time, EngineLoop.frame));
 		}
+
+		public void CancelInvoke(string methodName)
+		{
+			EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
+		}
 	}
 }

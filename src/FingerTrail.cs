@@ -17,9 +17,9 @@ public class FingerTrail : MonoBehaviour {
 	void Awake()
     {
         tr = transform.FindChild("trail").
-            GetComponent<TrailRenderer>() as TrailRenderer;
+            GetComponent<TrailRenderer>();
 		ps = transform.FindChild("trail/main_drop").
-            GetComponent<ParticleSystem>() as ParticleSystem;
+            GetComponent<ParticleSystem>();
 	}
     
     public void Activate()

@@ -79,10 +79,7 @@ public class TilePrefabs : MonoBehaviour
 		// These static methods use instance and board directly, so Instance and SetBoard must be
 		// called first.
 		GameObject boPrefab = instance.GetBoardObjectPrefab(boType, color);
-		GameObject boInstance;
-		{
-		boInstance = UnityEngine.Object.Instantiate(boPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			}
+		GameObject boInstance = UnityEngine.Object.Instantiate(boPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 
 		BoardObject bo = boInstance.GetComponent<BoardObject>();
 		bo.transform.parent = instance.tileRoot;

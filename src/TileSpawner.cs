@@ -40,7 +40,7 @@ public class TileSpawner
 			// whose pool holds only Blink entries loops forever, and an empty column pool makes
 			// Random.Range return 0 and the index throw.
 			int randNum = Random.Range (0, spawnedPoolMatrix[colNum].Count);
-			while((int)spawnedPoolMatrix[colNum][randNum] >= (int)TileTypes.Blink)
+			while(spawnedPoolMatrix[colNum][randNum] >= TileTypes.Blink)
 				randNum = Random.Range (0, spawnedPoolMatrix[colNum].Count);
 			return spawnedPoolMatrix[colNum][randNum];
 		}

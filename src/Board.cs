@@ -116,10 +116,8 @@ public class Board : MonoBehaviour
 		int brow = b.GridPos.row;
 		int bcol = b.GridPos.col;
 		
-		bool valid = (arow == brow && Mathf.Abs(acol - bcol) == 1) ||
+		return (arow == brow && Mathf.Abs(acol - bcol) == 1) ||
 						(acol == bcol && Mathf.Abs(arow - brow) == 1);
-
-		return valid;
 	}
 
 	public bool ValidTilePos(int row, int col)

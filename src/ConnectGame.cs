@@ -176,13 +176,13 @@ public class ConnectGame : BaseBoard
     /// <summary>
     /// A tile already in hintTiles is rejected, so the walk cannot cycle and always ends.
     /// </summary>
-    bool ValidLinkTile(BaseTile currTile, BaseTile tmpTile)
+    bool ValidLinkTile(BaseTile currTile, BaseTile neighbour)
     {
         return (
-            (tmpTile != null)
-            && tmpTile.canBeMatched
-            && tmpTile.TileColor == currTile.TileColor
-            && !hintTiles.Contains(tmpTile));
+            (neighbour != null)
+            && neighbour.canBeMatched
+            && neighbour.TileColor == currTile.TileColor
+            && !hintTiles.Contains(neighbour));
     }
 
     /// <summary>
@@ -193,52 +193,52 @@ public class ConnectGame : BaseBoard
     protected void getNextLinkTile(BaseTile currTile)
     {
         hintTiles.Add(currTile);
-        BaseTile tmpTile = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col - 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        BaseTile neighbour = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col - 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col + 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col + 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col + 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col + 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col - 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col - 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row, currTile.GridPos.col - 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row, currTile.GridPos.col - 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row - 1, currTile.GridPos.col);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row + 1, currTile.GridPos.col);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
-        tmpTile = board.TileAt(currTile.GridPos.row, currTile.GridPos.col + 1);
-        if (ValidLinkTile(currTile, tmpTile))
+        neighbour = board.TileAt(currTile.GridPos.row, currTile.GridPos.col + 1);
+        if (ValidLinkTile(currTile, neighbour))
         {
-            getNextLinkTile(tmpTile);
+            getNextLinkTile(neighbour);
             return;
         }
     }
@@ -443,15 +443,15 @@ public class ConnectGame : BaseBoard
     {
         draggedLineDestroyersFullSignal = false;
         GridCoord last = selectedTiles[selectedTiles.Count - 1].GridPos;
-        GridCoord tmp = new GridCoord(last.row, last.col);
+        GridCoord pos = new GridCoord(last.row, last.col);
         for (int dr = -vradius; dr <= vradius; dr++)
         {
-            tmp.row = last.row + dr;
-            if (!board.ValidTilePos(tmp))
+            pos.row = last.row + dr;
+            if (!board.ValidTilePos(pos))
             {
                 continue;
             }
-            LineDestroyEffect lde = SpawnLineDestroyEffect(tmp);
+            LineDestroyEffect lde = SpawnLineDestroyEffect(pos);
             lde.SetDirections(false, true);
             lde.Preview();
             // Only the effect on the last tile itself can be visible, and only when enableCenter
@@ -461,15 +461,15 @@ public class ConnectGame : BaseBoard
         }
         // The column was left at last.col by the first loop, but the row was moved. Resetting it
         // keeps the second loop on the last tile's row.
-        tmp.row = last.row;
+        pos.row = last.row;
         for (int dc = -hradius; dc <= hradius; dc++)
         {
-            tmp.col = last.col + dc;
-            if (!board.ValidTilePos(tmp))
+            pos.col = last.col + dc;
+            if (!board.ValidTilePos(pos))
             {
                 continue;
             }
-            LineDestroyEffect lde = SpawnLineDestroyEffect(tmp);
+            LineDestroyEffect lde = SpawnLineDestroyEffect(pos);
             lde.SetDirections(true, false);
             lde.Preview();
 
@@ -610,10 +610,10 @@ public class ConnectGame : BaseBoard
         if (t.TileColor != TileColors.None)
         {
             selectColor = t.TileColor;
-            foreach (var tmp in selectedTiles)
+            foreach (var chainTile in selectedTiles)
             {
-                if (tmp is ColorBombTile)
-                    (tmp as ColorBombTile).targetColor = t.TileColor;
+                if (chainTile is ColorBombTile)
+                    (chainTile as ColorBombTile).targetColor = t.TileColor;
             }
         }
         LineDestroyEffect lde = t.attachedEffect as LineDestroyEffect;
@@ -697,9 +697,9 @@ public class ConnectGame : BaseBoard
                 {
                     if (TileSelectedInCircular(r, side2))
                     {
-                        for (int i2 = side; i2 < side2; i2++)
+                        for (int cell = side; cell < side2; cell++)
                         {
-                            inside[r, i2] |= 1;
+                            inside[r, cell] |= 1;
                         }
                         // Scanning resumes past the closing wall tile, so the cells marked are
                         // exactly those between pairs of walls.
@@ -727,9 +727,9 @@ public class ConnectGame : BaseBoard
                 {
                     if (TileSelectedInCircular(r, side2))
                     {
-                        for (int i2 = side; i2 > side2; i2--)
+                        for (int cell = side; cell > side2; cell--)
                         {
-                            inside[r, i2] |= 4;
+                            inside[r, cell] |= 4;
                         }
                         side = side2 - 1;
                         break;
@@ -753,9 +753,9 @@ public class ConnectGame : BaseBoard
                 {
                     if (TileSelectedInCircular(side2, c))
                     {
-                        for (int i2 = side; i2 < side2; i2++)
+                        for (int cell = side; cell < side2; cell++)
                         {
-                            inside[i2, c] |= 2;
+                            inside[cell, c] |= 2;
                         }
                         side = side2 + 1;
                         break;
@@ -779,9 +779,9 @@ public class ConnectGame : BaseBoard
                 {
                     if (TileSelectedInCircular(side2, c))
                     {
-                        for (int i2 = side; i2 > side2; i2--)
+                        for (int cell = side; cell > side2; cell--)
                         {
-                            inside[i2, c] |= 8;
+                            inside[cell, c] |= 8;
                         }
                         side = side2 - 1;
                         break;
@@ -936,11 +936,11 @@ public class ConnectGame : BaseBoard
                         OnTileSelected(t);
 
                         tilesInsideLast = GetTilesInsideSelection();
-                        foreach (var tmp in tilesInsideLast)
+                        foreach (var insideTile in tilesInsideLast)
                         {
-                            tmp.UnFade();
-                            tmp.ShowButterfly();
-                            NormalSlot slot = board.SlotAt(tmp.GridPos);
+                            insideTile.UnFade();
+                            insideTile.ShowButterfly();
+                            NormalSlot slot = board.SlotAt(insideTile.GridPos);
                             if (slot != null)
                             {
                                 slot.Highlight(true);
@@ -968,14 +968,14 @@ public class ConnectGame : BaseBoard
                             selectedTiles.RemoveAt(selectedTiles.Count - 1);
                             if (circularSelection)
                             {
-                                foreach (var tmp in tilesInsideLast)
+                                foreach (var insideTile in tilesInsideLast)
                                 {
-                                    if (tmp.TileColor != selectColor)
+                                    if (insideTile.TileColor != selectColor)
                                     {
-                                        tmp.Fade();
+                                        insideTile.Fade();
                                     }
-                                    tmp.HideButterfly();
-                                    NormalSlot slot = board.SlotAt(tmp.GridPos);
+                                    insideTile.HideButterfly();
+                                    NormalSlot slot = board.SlotAt(insideTile.GridPos);
                                     if (slot != null)
                                     {
                                         slot.Highlight(false);
@@ -1072,12 +1072,12 @@ public class ConnectGame : BaseBoard
         }
 
         // The selected power-up is saved across the reload and put back afterwards.
-        Powerup.Types tmpPowerup = PowerupManager.Instance.GetSelectedPowerup();
+        Powerup.Types savedPowerup = PowerupManager.Instance.GetSelectedPowerup();
         LevelManager.ReloadCurrentLevel();
         levelData = LevelManager.GetCurrentLevel();
-        if (tmpPowerup != Powerup.Types.None)
+        if (savedPowerup != Powerup.Types.None)
         {
-            PowerupManager.Instance.SetSelectedPowerup(tmpPowerup);
+            PowerupManager.Instance.SetSelectedPowerup(savedPowerup);
         }
         boardVisuals.InitWithLevelData(levelData);
         cinderellaCharacter.PlayAnim("disappointed_exit");
@@ -1147,9 +1147,9 @@ public class ConnectGame : BaseBoard
         List<LinkSlot> linkedSlots = new List<LinkSlot>();
         for (int i = 0; i < selectedTiles.Count; ++i)
         {
-            LinkSlot linkSlotIterator = board.SlotAt(selectedTiles[i].GridPos) as LinkSlot;
-            if (linkSlotIterator != null && !linkedSlots.Contains(linkSlotIterator)){
-                linkedSlots.Add(linkSlotIterator);
+            LinkSlot linkSlot = board.SlotAt(selectedTiles[i].GridPos) as LinkSlot;
+            if (linkSlot != null && !linkedSlots.Contains(linkSlot)){
+                linkedSlots.Add(linkSlot);
             }
         }
         // Link slots break only in pairs. The count is rounded down to even, so 3 linked slots in

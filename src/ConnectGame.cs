@@ -1336,8 +1336,7 @@ public class ConnectGame : BaseBoard
             // for a lasso, so the lasso also destroys segment index numInfectedTiles - 1.
             if (selcnt < numInfectedTiles - 1 || (circularSelection && selcnt < numInfectedTiles))
             {
-                SelectionSegment s = selectionSegments[selcnt];
-                s.DelayedDestroy();
+                selectionSegments[selcnt].DelayedDestroy();
             }
 
             selcnt++;
@@ -2101,8 +2100,7 @@ public class ConnectGame : BaseBoard
         {
             if (t is BlinkingTile)
             {
-                BlinkingTile b = t as BlinkingTile;
-                b.blinkColor();
+                (t as BlinkingTile).blinkColor();
             }
         });
     }

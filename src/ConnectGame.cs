@@ -1489,10 +1489,10 @@ public class ConnectGame : BaseBoard
     {
         if (endSequenceRunning || isInCheck)
             return;
-        StartCoroutine(CheckEndGameConditions2());
+        StartCoroutine(DelayedCheckEndGameConditions());
     }
 
-    public IEnumerator CheckEndGameConditions2()
+    public IEnumerator DelayedCheckEndGameConditions()
     {
         isInCheck = true;
 

@@ -293,7 +293,7 @@ public class ConnectGame : BaseBoard
         {
             for (int c = 0; c < board.Cols; c++)
             {
-                if (correctSelection[r, c] != 0)
+                if (correctSelection[r, c] != (int)TileLayerType.NoTile)
                 {
                     if (!selectedTiles.Contains(board[r, c])) return false;
                 }

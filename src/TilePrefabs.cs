@@ -44,11 +44,11 @@ public class TilePrefabs : MonoBehaviour
 	}
 
 	protected void InitPrefabs() {
-		GameObject[] fullRes = Resources.LoadAll<GameObject>("BoardObjects");
+		GameObject[] prefabs = Resources.LoadAll<GameObject>("BoardObjects");
 		
 		tilePrefabs = new Dictionary<Type, BoardObject[]>();
 		
-		foreach (GameObject go in fullRes) {
+		foreach (GameObject go in prefabs) {
 			// Every prefab under BoardObjects must have a BoardObject component. A later prefab
 			// with the same type and color replaces the earlier one.
 			BoardObject bo = go.GetComponent<BoardObject>();

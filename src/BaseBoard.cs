@@ -145,19 +145,19 @@ public abstract class BaseBoard : MonoBehaviour
 				else
 				{
 					//spawn slot
-					if(slotnum == 18)
+					if(slotnum == LevelData.SLOT_NORMAL)
 					{
 						SpawnTileSlot<NormalSlot>(row, col, TileColors.None);
 					}
-					else if(slotnum == 19)
+					else if(slotnum == LevelData.SLOT_BREAKABLE)
 					{
 						SpawnTileSlot<BreakableSlot>(row, col, TileColors.None);			
 					}
-					else if(slotnum >= 31 && slotnum <= 36)
+					else if(slotnum >= LevelData.SLOT_COLOR_START && slotnum <= LevelData.SLOT_COLOR_END)
 					{
-						SpawnTileSlot<ColorSlot>(row, col, tileTranslate[slotnum - 31]);
+						SpawnTileSlot<ColorSlot>(row, col, tileTranslate[slotnum - LevelData.SLOT_COLOR_START]);
 					}
-					else if(slotnum == 30)
+					else if(slotnum == LevelData.SLOT_LINK)
 					{
 						SpawnTileSlot<LinkSlot>(row, col, TileColors.None);
 					}
@@ -167,31 +167,31 @@ public abstract class BaseBoard : MonoBehaviour
 					}
 					
 					//spawn normal tiles
-					if(tilenum >= 1 && tilenum <= 6)
+					if(tilenum >= LevelData.TILE_NORMAL_FIRST && tilenum <= LevelData.TILE_NORMAL_LAST)
 					{
-						SpawnTile<NormalTile>(row, col, tileTranslate[tilenum - 1]);
+						SpawnTile<NormalTile>(row, col, tileTranslate[tilenum - LevelData.TILE_NORMAL_FIRST]);
 					}
-					else if (tilenum == 8) {
+					else if (tilenum == LevelData.RANDOM_COLOR) {
 						// Code 8 asks the spawner for a color by column, so its result depends on
 						// the spawner's state at load time.
 						SpawnTile<NormalTile>(row, col, tileTranslate[(int)levelData.tileSpawner.getNormalTileAt(col)]);
 						
 					}
 					//blocker
-					else if(tilenum >= 20 && tilenum <= 24)
+					else if(tilenum >= LevelData.BLOCKER_BREAKABLE_FIRST && tilenum <= LevelData.BLOCKER_BREAKABLE_LAST)
 					{
 						var blocker = SpawnTile<BlockerBreakTile>(row, col, TileColors.None);
 						// Codes 20..24 give 1..5 hit points, for example 22 gives 3.
-						blocker.hitPoints = tilenum - 20 + 1;
+						blocker.hitPoints = tilenum - LevelData.BLOCKER_BREAKABLE_FIRST + 1;
 						blocker.UpdateSprite();
 					}
 					//spreader
-					else if(tilenum == 7)
+					else if(tilenum == LevelData.SPREADER)
 					{
 						SpawnTile<SpreaderTile>(row, col, TileColors.None);
 					}
 					//goal
-					else if(tilenum == 10)
+					else if(tilenum == LevelData.GOAL)
 					{
 						SpawnTile<GoalTile>(row, col, TileColors.None);
 					}
@@ -200,7 +200,7 @@ public abstract class BaseBoard : MonoBehaviour
 					{
 						SpawnTile<ColorBombTile>(row, col, TileColors.None);
 					}
-					else if(tilenum == 28)
+					else if(tilenum == LevelData.BLINKINGTILE)
 					{
 						var color = SpawnTile<BlinkingTile>(row, col, TileColors.None);
 						color.setBlinkColors(TileColors.Red, TileColors.Blue);
@@ -212,14 +212,14 @@ public abstract class BaseBoard : MonoBehaviour
 					
 					//spawn special tiles
 					//trapped
-					if(special == 9)
+					if(special == LevelData.TRAPPED_OBSOLETE)
 					{
 						throw new Exception("Obsolete trapped tile on special layer at " + row + ", " + col);
 					}
 					// The trap wraps the tile spawned above and takes its color, so this cell must
 					// already hold a tile. The old tile is destroyed right away because SpawnTile
 					// has already put the trapped tile in its board cell.
-					if(special >= 14 && special <= 16)
+					if(special >= LevelData.TRAPPED_FIRST && special <= LevelData.TRAPPED_LAST)
 					{
 						var oldTile = board.TileAt(row, col);
 						
@@ -227,21 +227,21 @@ public abstract class BaseBoard : MonoBehaviour
 						GameObject.DestroyImmediate(oldTile.gameObject);
 						
 						// Codes 14..16 give 1..3 traps.
-						trapped.trapCount = special - 14 + 1;
+						trapped.trapCount = special - LevelData.TRAPPED_FIRST + 1;
 						trapped.UpdateSprite();
 					}
 					//link tile
-					else if(special == 29)
+					else if(special == LevelData.LINKTILE)
 					{
 						// Uses tilenum-1 as the index, so this only works when the tile layer
 						// holds a color code 1..6 in the same cell. The link tile replaces that
 						// tile, which is destroyed as in the trapped branch.
 						var oldTile = board.TileAt(row, col);
-						SpawnTile<LinkTile>(row, col, tileTranslate[tilenum - 1]);
+						SpawnTile<LinkTile>(row, col, tileTranslate[tilenum - LevelData.TILE_NORMAL_FIRST]);
 						GameObject.DestroyImmediate(oldTile.gameObject);
 					}
 					//line destroyer
-					else if(special == 25 || special == 26 || special == 27)
+					else if(special == LevelData.LDESTROYV || special == LevelData.LDESTROYH || special == LevelData.LDESTROYCROSS)
 					{
 						var oldTile = board.TileAt(row, col);
 						if(oldTile == null)
@@ -251,7 +251,7 @@ public abstract class BaseBoard : MonoBehaviour
 						
 						var le = SpawnLineDestroyEffect(row, col);
 						// 25 sets only the first direction, 26 only the second, 27 sets both.
-						le.SetDirections(special == 27 || special == 25, special == 27 || special == 26);
+						le.SetDirections(special == LevelData.LDESTROYCROSS || special == LevelData.LDESTROYV, special == LevelData.LDESTROYCROSS || special == LevelData.LDESTROYH);
 						
 						// The effect is not a tile. It rides on the existing tile and fires when
 						// BreakTile breaks that tile.
@@ -712,8 +712,8 @@ public abstract class BaseBoard : MonoBehaviour
 					// Marks the last color bomb found and the cell above it with codes 37 and 38
 					// (Path1, Path2): the pointer path, and cells the chain must hold. The bomb
 					// must not be in row 0, or the row-1 index goes out of range.
-					tutData.layerData[cbt.GridPos.row, cbt.GridPos.col] = 37;
-					tutData.layerData[cbt.GridPos.row - 1, cbt.GridPos.col] = 38;
+					tutData.layerData[cbt.GridPos.row, cbt.GridPos.col] = (int)TileLayerType.Path1;
+					tutData.layerData[cbt.GridPos.row - 1, cbt.GridPos.col] = (int)TileLayerType.Path2;
 				}
 			}
 

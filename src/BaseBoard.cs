@@ -202,8 +202,8 @@ public abstract class BaseBoard : MonoBehaviour
 					}
 					else if(tilenum == LevelData.BLINKINGTILE)
 					{
-						var color = SpawnTile<BlinkingTile>(row, col, TileColors.None);
-						color.setBlinkColors(TileColors.Red, TileColors.Blue);
+						var blinking = SpawnTile<BlinkingTile>(row, col, TileColors.None);
+						blinking.setBlinkColors(TileColors.Red, TileColors.Blue);
 					}
 					else if(tilenum != 0)
 					{
@@ -481,7 +481,7 @@ public abstract class BaseBoard : MonoBehaviour
 		newObj.transform.localPosition = Vector3.zero;
 		
 		// compo
-		var layered_root_component = newObj.GetComponent<Environment>();
+		var environment = newObj.GetComponent<Environment>();
 		
 		string characterUrl = "Characters/" + levelData.characterIndex;
 		var characterPref = Resources.Load<GameObject>(characterUrl);
@@ -489,7 +489,7 @@ public abstract class BaseBoard : MonoBehaviour
 		newObj = (GameObject)Instantiate(characterPref, Vector3.zero, Quaternion.identity);
 		
 		// compo
-		newObj.transform.parent = layered_root_component.characterRoot;
+		newObj.transform.parent = environment.characterRoot;
 		
 		newObj.transform.localPosition = Vector3.zero;
 		
@@ -501,9 +501,9 @@ public abstract class BaseBoard : MonoBehaviour
 		
 		boardVisuals.characterRoot = newObj.transform;
 		
-		boardVisuals.characterRootLandscape = layered_root_component.characterRoot;
+		boardVisuals.characterRootLandscape = environment.characterRoot;
 		
-		boardVisuals.characterRootPortrait = layered_root_component.characterRootPortrait;
+		boardVisuals.characterRootPortrait = environment.characterRootPortrait;
 		
 			string lightUrl = "Environments/Light" + levelData.environmentIndex.ToString("D2");
 			var lightPref = Resources.Load<GameObject>(lightUrl);
@@ -511,7 +511,7 @@ public abstract class BaseBoard : MonoBehaviour
 		newObj = (GameObject)Instantiate(lightPref, Vector3.zero, Quaternion.identity);
 
 		// compo
-		newObj.transform.parent = layered_root_component.lightRoot;
+		newObj.transform.parent = environment.lightRoot;
 		
 		newObj.transform.localPosition = Vector3.zero;
 		newObj.transform.localRotation = Quaternion.identity;
@@ -520,9 +520,9 @@ public abstract class BaseBoard : MonoBehaviour
 		
 		boardVisuals.lightRoot = newObj.transform;
 		
-		boardVisuals.lightRootLandscape = layered_root_component.lightRoot;
+		boardVisuals.lightRootLandscape = environment.lightRoot;
 		
-		boardVisuals.lightRootPortrait = layered_root_component.lightPortrait;
+		boardVisuals.lightRootPortrait = environment.lightPortrait;
 		
 		
 		//init tile prefs
@@ -537,9 +537,9 @@ public abstract class BaseBoard : MonoBehaviour
 		backgroundContainer = boardVisuals.transform.Find("rama/BoardCenter");		
 		
 		// compo
-		boardVisuals.landscapeCamera = layered_root_component.landscapeCamera;
+		boardVisuals.landscapeCamera = environment.landscapeCamera;
 		
-		boardVisuals.portraitCamera = layered_root_component.portraitCamera;
+		boardVisuals.portraitCamera = environment.portraitCamera;
 		
 		boardVisuals.ScaleToScreen(true);
 
@@ -681,15 +681,15 @@ public abstract class BaseBoard : MonoBehaviour
 			
 			SpriteRenderer sprren = tutorialText.GetComponentInChildren<SpriteRenderer>();
 			
-			Bounds first_size = tutorialText.GetComponent<TextMesh>().renderer.bounds;
+			Bounds textBounds = tutorialText.GetComponent<TextMesh>().renderer.bounds;
 			
-			Bounds boundre_size =  sprren.renderer.bounds;
+			Bounds bubbleBounds =  sprren.renderer.bounds;
 			
 			float delta_x, delta_y;
 			
-			delta_x = first_size.size.x / boundre_size.size.x;
+			delta_x = textBounds.size.x / bubbleBounds.size.x;
 			
-			delta_y = first_size.size.y / boundre_size.size.y;
+			delta_y = textBounds.size.y / bubbleBounds.size.y;
 			
 			// The bubble sprite is stretched to the text's bounds plus padding: 20% wider and 30%
 			// taller.
@@ -809,32 +809,31 @@ public abstract class BaseBoard : MonoBehaviour
 				}
 				else if(tutData.mask == 1)
 				{
-					GameObject temp = boardVisuals.goalIcon[0].transform.parent.gameObject;
-					tutorialMask.AddHole(temp);
+					tutorialMask.AddHole(boardVisuals.goalIcon[0].transform.parent.gameObject);
 					tutorialMask.FadeIn();
 				}
 				else if(tutData.mask == 2)
 				{
-					GameObject powerupFirstPortrait = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
-					GameObject powerupFirstLandscape = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
-					tutorialMask.AddHole(powerupFirstPortrait);
+					GameObject powerupFirstLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
+					GameObject powerupFirstPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
 					tutorialMask.AddHole(powerupFirstLandscape);
+					tutorialMask.AddHole(powerupFirstPortrait);
 					tutorialMask.FadeIn();
 				}
 				else if(tutData.mask == 3)
 				{
-					GameObject powerupSecondPortrait = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
-					GameObject powerupSecondLandscape = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
-					tutorialMask.AddHole(powerupSecondPortrait);
+					GameObject powerupSecondLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
+					GameObject powerupSecondPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
 					tutorialMask.AddHole(powerupSecondLandscape);
+					tutorialMask.AddHole(powerupSecondPortrait);
 					tutorialMask.FadeIn();
 				}
 				else if(tutData.mask == 4)
 				{
-					GameObject powerupThirdPortrait = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup3").gameObject;
-					GameObject powerupThirdLandscape = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup3").gameObject;
-					tutorialMask.AddHole(powerupThirdPortrait);
+					GameObject powerupThirdLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup3").gameObject;
+					GameObject powerupThirdPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup3").gameObject;
 					tutorialMask.AddHole(powerupThirdLandscape);
+					tutorialMask.AddHole(powerupThirdPortrait);
 					tutorialMask.FadeIn();
 				}
 				else
@@ -1215,8 +1214,7 @@ public abstract class BaseBoard : MonoBehaviour
 			
 			if (hits.collider != null && hits.collider.gameObject != null) {
 				if (hits.collider.gameObject.name == "UI_PauseLandscape" || hits.collider.gameObject.name == "UI_PausePortrait") {
-					var temp = hits.collider.gameObject.GetComponent<UIButton>();
-					temp.OnCancel();
+					hits.collider.gameObject.GetComponent<UIButton>().OnCancel();
 					Singleton<UIInputManager>.Instance.ConsumeEvent(e);
 					pauseButton = null;
 					return true;
@@ -1285,14 +1283,14 @@ public abstract class BaseBoard : MonoBehaviour
 	/// </summary>
 	public T SpawnTile<T>(int row, int col, TileColors color, bool snaptogrid = true) where T  : BaseTile
 	{
-		int ispan = row;
+		int spawnRow = row;
 		
 		if(!snaptogrid)
 		{
-			ispan--;
+			spawnRow--;
 		}
 		
-		var newtile = TilePrefabs.SpawnBoardObject(typeof(T), ispan, col, 0f, color) as T;
+		var newtile = TilePrefabs.SpawnBoardObject(typeof(T), spawnRow, col, 0f, color) as T;
 		newtile.GridPos = new GridCoord(row, col);
 		
 		board[row, col] = newtile;
@@ -1358,9 +1356,9 @@ public abstract class BaseBoard : MonoBehaviour
 					
 					for(int k = j - 1; k <= j + 1; k++)
 					{
-						var x = board.TileAt(i - 1, k);
+						var upperTile = board.TileAt(i - 1, k);
 						
-						if(x != null && x.canBeMoved)
+						if(upperTile != null && upperTile.canBeMoved)
 						{
 							return false;
 						}
@@ -1453,12 +1451,12 @@ public abstract class BaseBoard : MonoBehaviour
 		
 		///////////////////////////
 		//play sound of tile destroy
-		int random_sound = AudioManager.SoundList.tile_removed_sfx.Length;
-		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_removed_sfx[UnityEngine.Random.Range(0, random_sound)], false);  
+		int soundCount = AudioManager.SoundList.tile_removed_sfx.Length;
+		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_removed_sfx[UnityEngine.Random.Range(0, soundCount)], false);  
 		//////////////////////////
 	}
 
-	protected void DestroyButterfly(GameObject butterfly, bool halfParticleCount = true)
+	protected void DestroyButterfly(GameObject butterfly, bool lowParticleCount = true)
 	{
 		//pool it!
 		
@@ -1473,7 +1471,7 @@ public abstract class BaseBoard : MonoBehaviour
 		
 		butterflyTrail.butterfly = butterfly;
 		
-		butterflyTrail.StartMoving(boardVisuals.butterflyTargetCurrentPos.position + Vector3.back * 2f, halfParticleCount);
+		butterflyTrail.StartMoving(boardVisuals.butterflyTargetCurrentPos.position + Vector3.back * 2f, lowParticleCount);
 		// Rotates the trail to point from the butterfly toward the target.
 		butterflyTrail.transform.localRotation = Quaternion.FromToRotation(Vector3.up, boardVisuals.butterflyTargetCurrentPos.position - butterfly.transform.position);
 	}

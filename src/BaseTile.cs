@@ -315,7 +315,7 @@ public abstract class BaseTile : BoardObject {
 	IEnumerator Bounce() {
 		// Random.Range with ints excludes the top value, so the list length picks any sound.
 		int maxSize = AudioManager.SoundList.tile_fall_sfx.Length;
-		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_fall_sfx[(int)Random.Range(0, maxSize)]);
+		Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.tile_fall_sfx[Random.Range(0, maxSize)]);
 
 		Vector3 newPos = transform.localPosition + Vector3.up * bounceHeight;
 		Vector3 oldPos = transform.localPosition;

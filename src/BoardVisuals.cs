@@ -298,12 +298,12 @@ public class BoardVisuals : MonoBehaviour
 
 				float heightGame = (topleft.position.y - bottomright.position.y) / transform.localScale.y;
 				// Twice the orthographic size is the visible height in world units.
-				float unitWidthKnown = Camera.main.orthographicSize * 2;
+				float worldHeightKnown = Camera.main.orthographicSize * 2;
 
-				float worldWidthKnown = unitWidthKnown / Screen.height * Screen.width;
+				float worldWidthKnown = worldHeightKnown / Screen.height * Screen.width;
 
 				float widthRatio = worldWidthKnown / widthGame;
-				float heightRatio = unitWidthKnown / heightGame;
+				float heightRatio = worldHeightKnown / heightGame;
 				// The smaller ratio makes the board fit in both directions. For example,
 				// orthographic size 5 at 1920x1080 gives a 10 x 17.78 view, and a 12 x 8 board
 				// gets min(1.48, 1.25) = 1.25.
@@ -322,7 +322,7 @@ public class BoardVisuals : MonoBehaviour
 				// centred, then pushed right by a sixth of the view height.
 				Vector3 middlePoint = (topleft.position + bottomright.position) / 2f;
 
-				Vector3 positionPlus = Vector3.right * unitWidthKnown / 6f;
+				Vector3 positionPlus = Vector3.right * worldHeightKnown / 6f;
 
 				_transform.position = _transform.position - middlePoint + positionPlus;
 
@@ -335,7 +335,7 @@ public class BoardVisuals : MonoBehaviour
 				// (1.33) gives about 0.08.
 				var minAspect = 1.3f;
 				var maxAspect = 1.7f;
-				var aspect = worldWidthKnown/ unitWidthKnown;
+				var aspect = worldWidthKnown/ worldHeightKnown;
 
 				if (aspect < minAspect)
 					aspect = minAspect;
@@ -375,11 +375,11 @@ public class BoardVisuals : MonoBehaviour
 				float widthGame = (bottomright.position.x - topleft.position.x) / transform.localScale.x;
 				float heightGame = (topleft.position.y - bottomright.position.y) / transform.localScale.y;
 				
-				float unitWidthKnown = Camera.main.orthographicSize * 2;
-				float worldWidthKnown = unitWidthKnown / Screen.height * Screen.width;
+				float worldHeightKnown = Camera.main.orthographicSize * 2;
+				float worldWidthKnown = worldHeightKnown / Screen.height * Screen.width;
 				
 				float widthRatio = worldWidthKnown / widthGame;
-				float heightRatio = unitWidthKnown / heightGame;
+				float heightRatio = worldHeightKnown / heightGame;
 				
 				float mainRatio = widthRatio > heightRatio ? heightRatio : widthRatio;
 
@@ -602,10 +602,10 @@ public class BoardVisuals : MonoBehaviour
 
 		SpriteRenderer progressSprite = progressBar.GetComponent<SpriteRenderer>();
 		Transform progressTransform = progressBar.transform;
-		float h = progressSprite.bounds.size.x / progressTransform.localScale.x;
+		float progressBarWidth = progressSprite.bounds.size.x / progressTransform.localScale.x;
 
 		// Moves the butterfly target along the bar in step with the fill.
-		butterflyTargetCurrentPos.position = butterflyTarget.position + Vector3.right * h * progressPercent;
+		butterflyTargetCurrentPos.position = butterflyTarget.position + Vector3.right * progressBarWidth * progressPercent;
 
 		UpdateScoreStars();
 	}

@@ -29,9 +29,9 @@ public class BlockerBreakTile : NormalTile {
 				
 			isBeingDestroyed = true;
 			Vector3 newPos = new Vector3(transform.position.x, transform.position.y, -2f);
-			GameObject o = ObjectPoolManager.Instance.Spawn(PoolId.NormalTileExplosion, newPos, Quaternion.identity);
-			TileBreakColors TBC = o.GetComponent<TileBreakColors>();
-			TBC.StartEffect(TileColor);
+			GameObject explosion = ObjectPoolManager.Instance.Spawn(PoolId.NormalTileExplosion, newPos, Quaternion.identity);
+			TileBreakColors breakColors = explosion.GetComponent<TileBreakColors>();
+			breakColors.StartEffect(TileColor);
 			Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.cinder_tile_remove_sfx);
 
 			FinalDestruction();

@@ -171,8 +171,8 @@ public class ColorBombTile : NormalTile
 		
 		Vector3 pos = new Vector3(transform.position.x, transform.position.y, -2f);
         GameObject eff = ObjectPoolManager.Instance.Spawn(PoolId.NormalTileExplosion, pos, Quaternion.identity);
-		TileBreakColors TBC = eff.GetComponent<TileBreakColors>();
-		TBC.StartEffect(targetColor);
+		TileBreakColors breakColors = eff.GetComponent<TileBreakColors>();
+		breakColors.StartEffect(targetColor);
 
 		GameObject puff = Instantiate(puffPrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z - 1f), Quaternion.identity) as GameObject;
 		baseBoard.Unlock();

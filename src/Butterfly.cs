@@ -37,7 +37,7 @@ public class Butterfly : UIPowerup {
 		
 		ColorBombTile cbt = gameLogic.SpawnTile<ColorBombTile>(t.GridPos.row, t.GridPos.col, TileColors.None, true);
 		// Waits for the bomb's projectiles plus a 0.1 s margin before calling Finished.
-		float time = cbt.projectileTravelTime + 0.1f; // fixed
+		float time = cbt.projectileTravelTime + 0.1f;
 		cbt.targetColor = t.TileColor;
 		
 		Destroy(t.gameObject); // right away

@@ -218,9 +218,7 @@ public class LineDestroyEffect : TileEffect
 	{
 		SetVisible(false);
 		
-		Quaternion rot = Quaternion.identity;
-		
-		GameObject trailEffect = SpawnMainDestroyEffect(rot, 8);
+		GameObject trailEffect = SpawnMainDestroyEffect(Quaternion.identity, 8);
 		
 		int row = GridPos.row;
 		int col = GridPos.col;
@@ -305,7 +303,6 @@ public class LineDestroyEffect : TileEffect
 	protected GameObject SpawnMainDestroyEffect(Quaternion rot,float numtiles)
 	{
 		Vector2 pos = transform.position + Vector3.back;
-		GameObject trail = ObjectPoolManager.Instance.Spawn(PoolId.LineDestroyerEffect, pos, rot);
-		return trail;
+		return ObjectPoolManager.Instance.Spawn(PoolId.LineDestroyerEffect, pos, rot);
 	}
 }

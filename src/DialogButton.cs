@@ -5,7 +5,7 @@ public class DialogButton : MonoBehaviour
 {
 	public void SetText(string text)
 	{
-		((TextMesh)transform.FindChild("Text").GetComponent<TextMesh>()).text = text;
+		transform.FindChild("Text").GetComponent<TextMesh>().text = text;
 	}
 	
 	public void OnTapped()

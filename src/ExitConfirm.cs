@@ -22,7 +22,7 @@ public class ExitConfirm : UIInteractiveWindow
 		LevelData levelData = GameObject.Find("Board").GetComponent<ConnectGame>().levelData;
 		if(LevelManager.CurrentLevelIsFGM())
 		{
-			int numStars = (int)levelData.NumStars();
+			int numStars = levelData.NumStars();
 
 			// powerupRewards must have an entry for every reachable star count, including zero.
 			string power = levelData.powerupRewards[numStars];
@@ -45,7 +45,7 @@ public class ExitConfirm : UIInteractiveWindow
 		if ( LevelManager.CurrentLevelIsFGM() )
 		{
 			LevelData levelData = GameObject.Find("Board").GetComponent<ConnectGame>().levelData;
-			int numStars = (int)levelData.NumStars();
+			int numStars = levelData.NumStars();
 			
 			// The reward is granted before closing, so leaving an FGM level still gives the
 			// powerup for the current stars.

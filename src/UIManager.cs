@@ -211,7 +211,7 @@ public class UIManager : Singleton<UIManager>
         
         T uiWindow = goWindow.GetComponent<T>();
 
-        return (T)uiWindow;
+        return uiWindow;
         
     }
     /**********************************************************************************************/
@@ -234,7 +234,7 @@ public class UIManager : Singleton<UIManager>
 
         Analytics.LogEventPageView(window.name, string.Empty, string.Empty);
 
-        return (T)window;
+        return window;
     }
 
     public void ShowInteractiveWindow<T>( Action closeAction, Action defaultAction) where T : UIInteractiveWindow

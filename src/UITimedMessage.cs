@@ -19,7 +19,7 @@ public class UITimedMessage : UIWindow
     {
         messageText.text = text;
         SpriteRenderer [] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
-        Bounds textBounds = ((TextMesh)(messageText.GetComponentInChildren<TextMesh>())).renderer.bounds;
+        Bounds textBounds = messageText.GetComponentInChildren<TextMesh>().renderer.bounds;
         // The first SpriteRenderer found is taken as the background; the order of the children
         // decides this.
         Bounds spriteBounds = spriteRenderers[0].renderer.bounds; //scale to the background, not the frame

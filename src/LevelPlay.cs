@@ -109,10 +109,10 @@ public class LevelPlay : UIInteractiveWindow {
 			if (selectablePowerups.Count > i && selectablePowerups[i] != null && (enforcedPowerup == -1 || enforcedPowerup == i)) {
 				powerupButtons[i].SetText(selectablePowerups[i].Count.ToString());
 				GameObject powerupLabel = powerupButtons[i].transform.FindChild("TextName").gameObject;
-				string furLabel = GetPowerupName(selectablePowerups[i].Type);
-				powerupLabel.GetComponent<TextMesh>().text = furLabel;
+				string powerupName = GetPowerupName(selectablePowerups[i].Type);
+				powerupLabel.GetComponent<TextMesh>().text = powerupName;
 				// Two-line names are moved down 0.2 so the wrapped text stays inside the button.
-				if(furLabel.Contains("\n")) {
+				if(powerupName.Contains("\n")) {
 					powerupLabel.transform.localPosition += new Vector3(0f, -0.2f, 0f);
 				}
 					
@@ -441,17 +441,17 @@ public class LevelPlay : UIInteractiveWindow {
 
 	public void HideCameras(){
 
-		Camera cameras = null;
-		GameObject cam = GameObject.Find("PowersCamera");
-		if(cam != null) cameras = cam.camera;
+		Camera powersCamera = null;
+		GameObject powersCameraObject = GameObject.Find("PowersCamera");
+		if(powersCameraObject != null) powersCamera = powersCameraObject.camera;
 
 
-		Camera numbers = null;
-		GameObject num = GameObject.Find("NumbersCamera");
-		if(num != null) numbers = num.camera;
+		Camera numbersCamera = null;
+		GameObject numbersCameraObject = GameObject.Find("NumbersCamera");
+		if(numbersCameraObject != null) numbersCamera = numbersCameraObject.camera;
 		
-		if(numbers != null) numbers.enabled = false;
-		if(cameras != null) cameras.enabled = false;
+		if(numbersCamera != null) numbersCamera.enabled = false;
+		if(powersCamera != null) powersCamera.enabled = false;
 		
 		// Masks are restored only if ShowCameras ran, because only then were the default masks
 		// saved.
@@ -466,7 +466,7 @@ public class LevelPlay : UIInteractiveWindow {
 			Camera mainCamera = GameObject.Find("Main Camera").camera;
 
 			if(mainCamera != null) mainCamera.cullingMask = mainCameraDefaultMask;
-			if(numbers != null) numbers.cullingMask = numbersCameraDefaultMask;
+			if(numbersCamera != null) numbersCamera.cullingMask = numbersCameraDefaultMask;
 			
 			powersCameras.Clear();
 		}
@@ -475,14 +475,14 @@ public class LevelPlay : UIInteractiveWindow {
 
 	public void ShowCameras(){
 
-		Camera cameras = null;
-		GameObject cam = GameObject.Find("PowersCamera");
-		if(cam != null) cameras = cam.camera;
+		Camera powersCamera = null;
+		GameObject powersCameraObject = GameObject.Find("PowersCamera");
+		if(powersCameraObject != null) powersCamera = powersCameraObject.camera;
 
 
-		Camera numbers = null;
-		GameObject num = GameObject.Find("NumbersCamera");
-		if(num != null) numbers = num.camera;
+		Camera numbersCamera = null;
+		GameObject numbersCameraObject = GameObject.Find("NumbersCamera");
+		if(numbersCameraObject != null) numbersCamera = numbersCameraObject.camera;
 		Camera mainCamera = GameObject.Find("Main Camera").camera;
 
 		if(mainCamera != null) {
@@ -495,22 +495,22 @@ public class LevelPlay : UIInteractiveWindow {
 			mainCamera.cullingMask ^= 1 << 29; 
 			mainCamera.cullingMask ^= 1 << 28; 
 		}
-		if(numbers != null) {
-			numbersCameraDefaultMask = numbers.cullingMask;
-			numbers.cullingMask ^= 1 << 31;
-			numbers.cullingMask ^= 1 << 30; 
-			numbers.cullingMask ^= 1 << 29; 
-			numbers.cullingMask ^= 1 << 28; 
+		if(numbersCamera != null) {
+			numbersCameraDefaultMask = numbersCamera.cullingMask;
+			numbersCamera.cullingMask ^= 1 << 31;
+			numbersCamera.cullingMask ^= 1 << 30; 
+			numbersCamera.cullingMask ^= 1 << 29; 
+			numbersCamera.cullingMask ^= 1 << 28; 
 		}
 		
-		if(cameras != null){				
+		if(powersCamera != null){				
 			// The template camera sees layer 31. Its four clones each see one layer (31 - i),
 			// matching the layer given to button i's icons.
-			cameras.cullingMask = 1 << 31; 		
-			cameras.enabled = false;
+			powersCamera.cullingMask = 1 << 31; 		
+			powersCamera.enabled = false;
 			Camera c = null;
 			for(int i = 0; i < 4; i++) {
-				c = Instantiate(cameras) as Camera;
+				c = Instantiate(powersCamera) as Camera;
 				if(c != null){
 					c.cullingMask = 1 << (31-i);
 					c.enabled = true;
@@ -523,8 +523,8 @@ public class LevelPlay : UIInteractiveWindow {
 			}
 		}
 		
-		if(numbers != null) numbers.enabled = true;
-		if(cameras != null) cameras.enabled = true;
+		if(numbersCamera != null) numbersCamera.enabled = true;
+		if(powersCamera != null) powersCamera.enabled = true;
 
 		// Handlers are attached here, not in Start, so presses do nothing until the cameras are
 		// shown.
@@ -555,13 +555,13 @@ public class LevelPlay : UIInteractiveWindow {
 	}
 	
 	/// <summary>
-	/// The name parameter is a layer number, applied to the transform and all of its descendants.
+	/// The layer is applied to the transform and all of its descendants.
 	/// </summary>
-	public void ChangeLayersRecursively(Transform trans, int name){			
-		trans.gameObject.layer = name;
+	public void ChangeLayersRecursively(Transform trans, int layer){			
+		trans.gameObject.layer = layer;
 				
 		foreach ( Transform child in trans ){
-			ChangeLayersRecursively(child, name);
+			ChangeLayersRecursively(child, layer);
 		}	
 	}
 }

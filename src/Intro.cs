@@ -76,9 +76,9 @@ public class Intro : MonoBehaviour {
 			// stores 1 under this key. The intro then starts from the notice's callback.
 			if(PlayerPrefs.GetInt(IAP_DISCLAIMER_SHOWN) != 1)
 			{
-				string _Message = Locale.GetWrappedString("PURCHASES_WARNING_TITLE", 20);
-				string _Description = Locale.GetWrappedString("PURCHASES_WARNING_GENERIC", 28);
-				Singleton<UIManager>.Instance.ShowIAPConfirmationMessage(_Message, _Description, () => {StartIntroSequence();});
+				string title = Locale.GetWrappedString("PURCHASES_WARNING_TITLE", 20);
+				string message = Locale.GetWrappedString("PURCHASES_WARNING_GENERIC", 28);
+				Singleton<UIManager>.Instance.ShowIAPConfirmationMessage(title, message, () => {StartIntroSequence();});
 			}
 			else
 			{

@@ -49,8 +49,8 @@ public class LevelComplete : UIInteractiveWindow {
 
 		// The first star's authored scale becomes the target scale for the grow animation, so it
 		// must be captured before HideAllStars sets every star to zero.
-		Transform relative = starContainer.GetChild (0);
-		finalScale = new Vector3 (relative.localScale.x, relative.localScale.y, relative.localScale.z);
+		Transform firstStar = starContainer.GetChild (0);
+		finalScale = new Vector3 (firstStar.localScale.x, firstStar.localScale.y, firstStar.localScale.z);
 		HideAllStars ();
 
 		powerupIcon.enabled=false;

@@ -54,8 +54,8 @@ public class MainController : MonoBehaviour
     {
 
         GameObject go = Resources.Load<GameObject>("Prefabs/LoadingOverlay");
-        GameObject cloudsGConj = GameObject.Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
-        loadingOverlay = cloudsGConj.GetComponent<CloudSpawn>();
+        GameObject overlayObject = GameObject.Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
+        loadingOverlay = overlayObject.GetComponent<CloudSpawn>();
     }
 
     public void StartSceneTransition(string sceneName)

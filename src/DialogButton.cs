@@ -10,13 +10,13 @@ public class DialogButton : MonoBehaviour
 	
 	public void OnTapped()
 	{
-		StartCoroutine(UdpateTappedVisual());
+		StartCoroutine(UpdateTappedVisual());
 	}
 	
 	/// <summary>
 	/// Greys the sprite for half a second as tap feedback, then restores white.
 	/// </summary>
-	private IEnumerator UdpateTappedVisual()
+	private IEnumerator UpdateTappedVisual()
 	{
 		SpriteRenderer sr = GetComponent<SpriteRenderer>();
 		sr.renderer.material.color = Color.gray;

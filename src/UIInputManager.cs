@@ -37,7 +37,7 @@ public class UIInputEvent
  */
 public class UIInputManager : Singleton<UIInputManager>
 {	
-	private bool PrirotyRotationLock = false;
+	private bool PriorityRotationLock = false;
 	
 	/// <summary>
 	/// A release within 64 pixels of the press also counts as a click. With 64, a 60-pixel move is
@@ -82,31 +82,31 @@ public class UIInputManager : Singleton<UIInputManager>
 		{
 			useMouse = true;
 			useTouch = true;
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 		else if(Application.platform == RuntimePlatform	.IPhonePlayer)
 		{
 			useMouse = false;
 			useTouch = true;
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 		else if(Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
 		{
 			useMouse = true;
 			useTouch = true; 
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 		else if(Application.platform == RuntimePlatform.WP8Player)
 		{
 			useMouse = false;
 			useTouch = true;
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 		else if(Application.platform == RuntimePlatform.MetroPlayerARM || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerX86)
 		{
 			useMouse = true;
 			useTouch = true; 
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 	}
 	
@@ -452,11 +452,11 @@ public class UIInputManager : Singleton<UIInputManager>
 			Screen.autorotateToLandscapeRight = false;
 			Screen.autorotateToPortrait = false;
 			Screen.autorotateToPortraitUpsideDown = false;
-			PrirotyRotationLock = true;
+			PriorityRotationLock = true;
 		}
 		else
 		{
-			if(!PrirotyRotationLock)
+			if(!PriorityRotationLock)
 			{
 				Screen.autorotateToLandscapeLeft = false;
 				Screen.autorotateToLandscapeRight = false;
@@ -474,11 +474,11 @@ public class UIInputManager : Singleton<UIInputManager>
 			Screen.autorotateToLandscapeRight = true;
 			Screen.autorotateToPortrait = true;
 			Screen.autorotateToPortraitUpsideDown = true;
-			PrirotyRotationLock = false;
+			PriorityRotationLock = false;
 		}
 		else
 		{
-			if(!PrirotyRotationLock)
+			if(!PriorityRotationLock)
 			{
 				Screen.autorotateToLandscapeLeft = true;
 				Screen.autorotateToLandscapeRight = true;

@@ -23,8 +23,8 @@ public class LevelComplete : UIInteractiveWindow {
 	/// </summary>
 	protected override void Start () {
 			
-		// These overlay flags are set before base.Start, which presumably reads them when opening
-		// the window.
+		// These overlay flags are set before base.Start, which reads open_overlay when opening the
+		// window.
 		close_overlay = false;
 		
 		open_overlay = true;

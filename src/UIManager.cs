@@ -25,7 +25,7 @@ public class UIManager : Singleton<UIManager>
 
     public bool teaiInchisDinIcs;
 
-    public System.Action lastShopCloseACtion;
+    public System.Action lastShopCloseAction;
 
     /**********************************************************************************************/
 	/************************************* Window Stack *******************************************/
@@ -229,7 +229,7 @@ public class UIManager : Singleton<UIManager>
         // opened.
         if (typeof(T) == typeof(StoreMenu))
         {
-            lastShopCloseACtion = closeAction;
+            lastShopCloseAction = closeAction;
         }
 
         Analytics.LogEventPageView(window.name, string.Empty, string.Empty);
@@ -254,7 +254,7 @@ public class UIManager : Singleton<UIManager>
 
         if (typeof(T) == typeof(StoreMenu))
         {
-            lastShopCloseACtion = closeAction;
+            lastShopCloseAction = closeAction;
         }
 
     }
@@ -452,7 +452,7 @@ public class UIManager : Singleton<UIManager>
                 {
                     StoreMenu storeMenu = ShowWindow<StoreMenu>(null);
                     storeMenu.force_close_overlay = force_close_overlay;
-                    // Added after ShowWindow with a null action, so lastShopCloseACtion is set to
+                    // Added after ShowWindow with a null action, so lastShopCloseAction is set to
                     // null for this path.
                     storeMenu.OnWindowClosed += closeAction;
                     storeMenu.SetTab(tab);

@@ -21,7 +21,7 @@ public class Crc32
 			for (int j = 8; j > 0; --j)
 			{
 				if ((temp & 1) == 1) {
-					temp = (uint)((temp >> 1) ^ polynomial);
+					temp = (temp >> 1) ^ polynomial;
 				}
 				else
 				{
@@ -40,7 +40,7 @@ public class Crc32
         for (int i = offset; i < bytes.Length; ++i)
         {
 			byte index = (byte)(((crc) & 0xff) ^ bytes[i]);
-			crc = (uint)((crc >> 8) ^ table[index]);
+			crc = (crc >> 8) ^ table[index];
         }
 		
 		return ~crc;

@@ -43,8 +43,8 @@ public class LivesContainerShop : MonoBehaviour
 				{
 					_TimeLeft = 0;
 				}
-				int _TimeLeftMinutes = (int)(_TimeLeft / 60);
-				_TimeLeft = (int)(_TimeLeft % 60);
+				int _TimeLeftMinutes = _TimeLeft / 60;
+				_TimeLeft = _TimeLeft % 60;
 
 				//format time
 				string _FormattedTime = string.Empty;

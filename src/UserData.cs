@@ -462,7 +462,7 @@ public class UserData
         // rest is written.
         writer.Write(crc);			// 4 bytes for crc so we can compute it later and not waste memory
         
-        writer.Write((int)lastLevelUnlocked);
+        writer.Write(lastLevelUnlocked);
         
         writer.Write(numLevels);
 
@@ -1011,7 +1011,7 @@ public class UserData
 	/// </summary>
 	private bool LoadVersion12(Stream stream, BinaryReader reader)
 	{
-		lastLevelUnlocked = (int) reader.ReadInt32();
+		lastLevelUnlocked = reader.ReadInt32();
         
 		int numLevels = reader.ReadInt32();
 

@@ -91,7 +91,7 @@ public class UserData
             fgmScore[i] = 0;
         }
 
-		int powerupTypes = 8;
+		int powerupTypes = (int)Powerup.Types.Count;
         powerups = new int[powerupTypes];
         for (int i = 0; i < powerupTypes; i++)
         {
@@ -480,7 +480,7 @@ public class UserData
             writer.Write(fgmScore[i]);
         }
 
-        int powerupTypes = 8;
+        int powerupTypes = (int)Powerup.Types.Count;
         for (int i = 0; i < powerupTypes; i++)
         {
             writer.Write(powerups[i]);
@@ -669,7 +669,7 @@ public class UserData
             index += sizeof(int);
         }
 
-        int powerupTypes = 8;
+        int powerupTypes = (int)Powerup.Types.Count;
         powerups = new int[powerupTypes];
 
         for (int i = 0; i < powerupTypes; i++)
@@ -817,7 +817,7 @@ public class UserData
             uData.fgmScore[i] = reader.ReadInt32();
         }
 
-        int powerupTypes = 8;
+        int powerupTypes = (int)Powerup.Types.Count;
         uData.powerups = new int[powerupTypes];
 
         for (int i = 0; i < powerupTypes; i++)

@@ -346,8 +346,8 @@ public class UserData
 
         if (currentLives < GlobalVars.maxLives)
         {
-            // Seconds until lives are full again, e.g. 2 missing lives at 1800 s each with 300 s
-            // already counted gives 3300 s.
+            // Seconds until lives are full again, e.g. 2 missing lives at 1500 s each with 300 s
+            // already counted gives 2700 s.
             long secsNotify = (GlobalVars.liveReplenishTimeSeconds * (GlobalVars.maxLives - currentLives)) - elapsedSeconds;
 
             NotificationsSystem.ScheduleNotification(Locale.GetString("LIVES_NOTIFICATION_TITLE"), Locale.GetString("LIVES_NOTIFICATION_MESSAGE"), secsNotify);

@@ -57,38 +57,38 @@ public class StoreMenu : UIInteractiveWindow
 			case InAppPurchase.Product.livesMedium:
 			case InAppPurchase.Product.livesLarge:
 			case InAppPurchase.Product.livesXLarge:
-				return productIcons[0];
+				return productIcons[TAB_LIVES];
 			case InAppPurchase.Product.movesSmall:
 			case InAppPurchase.Product.movesMedium:
 			case InAppPurchase.Product.movesLarge:
 			case InAppPurchase.Product.movesXLarge:
-				return productIcons[4];
+				return productIcons[TAB_MOVES];
 			case InAppPurchase.Product.timeSmall:
 			case InAppPurchase.Product.timeMedium:
 			case InAppPurchase.Product.timeLarge:
 			case InAppPurchase.Product.timeXLarge:
-				return productIcons[5];
+				return productIcons[TAB_TIME];
 			case InAppPurchase.Product.butterflySmall:
 			case InAppPurchase.Product.butterflyMedium:
 			case InAppPurchase.Product.butterflyLarge:
 			case InAppPurchase.Product.butterflyXLarge:
-				return productIcons[3];
+				return productIcons[TAB_BUTTERLY];
 			case InAppPurchase.Product.miceSmall:
 			case InAppPurchase.Product.miceMedium:
 			case InAppPurchase.Product.miceLarge:
 			case InAppPurchase.Product.miceXLarge:
-				return productIcons[1];
+				return productIcons[TAB_MICE];
 			case InAppPurchase.Product.bundleStarter:
 			case InAppPurchase.Product.bundlePro:
-				return productIcons[6];
+				return productIcons[TAB_BUNDLES];
 			case InAppPurchase.Product.wandSmall:
 			case InAppPurchase.Product.wandMedium:
 			case InAppPurchase.Product.wandLarge:
 			case InAppPurchase.Product.wandXLarge:
-				return productIcons[2];
+				return productIcons[TAB_WISH_MAGIC];
 		}
 		// Unlisted products fall back to the lives icon.
-		return productIcons[0];
+		return productIcons[TAB_LIVES];
 	}
 	
 	public bool IsPopular(InAppPurchase.Product product)

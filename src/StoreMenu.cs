@@ -186,8 +186,8 @@ public class StoreMenu : UIInteractiveWindow
 		// Kept as the resting x; SetTab pulls the selected tab 0.3 left of it.
 		x_tab_position = x_start;
 
-		float y_makeup_start = tab_buttons[0].transform.position.y;
-		float y_bunldes_end = tab_buttons[tab_buttons.Length - 1].transform.position.y;
+		float y_tabs_start = tab_buttons[0].transform.position.y;
+		float y_tabs_end = tab_buttons[tab_buttons.Length - 1].transform.position.y;
 
 		int available_tab_counter = 0;
 		for(int i=0; i<tab_buttons.Length; i++) {
@@ -197,7 +197,7 @@ public class StoreMenu : UIInteractiveWindow
 		// Step is the gap between the first and last tab spread over all slots, e.g. y 4 to -2
 		// with 7 tabs gives -1 per slot. Available tabs are packed from the top, so a hidden tab
 		// leaves the bottom slot empty.
-		float y_step = y_bunldes_end - y_makeup_start;
+		float y_step = y_tabs_end - y_tabs_start;
 		y_step /= (tab_buttons.Length -1); // spread them on the whole available area
 
 		int actual_tab_index = 0;
@@ -207,7 +207,7 @@ public class StoreMenu : UIInteractiveWindow
 			{
 				tab_buttons[i].gameObject.SetActive(true);
 
-				float tabPosition = y_makeup_start + actual_tab_index*y_step; 
+				float tabPosition = y_tabs_start + actual_tab_index*y_step; 
 
 				tab_buttons[i].transform.position = new Vector3(tab_buttons[i].transform.position.x, tabPosition, tab_buttons[i].transform.position.z);
 

@@ -148,7 +148,7 @@ public class InAppPurchase : MonoBehaviour
 		// The base class never stays: it adds the Android subclass and removes itself, and that
 		// subclass's own Awake then registers as the instance.
 		if (this.GetType () == typeof(InAppPurchase)) {
-			InAppPurchaseAndroid note = gameObject.AddComponent<InAppPurchaseAndroid> ();
+			gameObject.AddComponent<InAppPurchaseAndroid> ();
 			Destroy (this);
 			return;
 		} else {

@@ -27,8 +27,8 @@ public class RewardInfo : UIInteractiveWindow {
 		textRewardObjective.text = string.Empty;
 
 		// %1 is replaced by the star count needed for the next reward.
-		string tempObjetive = Locale.GetWrappedString("STARS_REWARD_OBJECTIVE", 28);
-		textRewardObjective.text = tempObjetive.Replace("%1",RewardManager.Instance.getNextButterlfyReward().Threshold.ToString());
+		string objectiveText = Locale.GetWrappedString("STARS_REWARD_OBJECTIVE", 28);
+		textRewardObjective.text = objectiveText.Replace("%1",RewardManager.Instance.getNextButterlfyReward().Threshold.ToString());
 
 
 		textRewardTitle.text = Locale.GetWrappedString("STARS_REWARD_TITLE", 28);

@@ -288,13 +288,13 @@ public class Locale
 	}
 
 	/// <summary>
-	/// Greedy word wrap. A word that would reach lineLenght has its leading space turned into a
-	/// newline. A space before '!' is kept attached so the mark never starts a line. A lineLenght
+	/// Greedy word wrap. A word that would reach lineLength has its leading space turned into a
+	/// newline. A space before '!' is kept attached so the mark never starts a line. A lineLength
 	/// of 0 disables wrapping.
 	/// </summary>
-	private static string WrapLine(string line, int lineLenght) 
+	private static string WrapLine(string line, int lineLength) 
 	{
-		if (lineLenght == 0 || line.Length <= lineLenght) {
+		if (lineLength == 0 || line.Length <= lineLength) {
 			return line;
 		}
 					
@@ -324,7 +324,7 @@ public class Locale
 					currentWord += currentChar.ToString();
 					currentLettersCount = currentLettersCount + 1.0f;
 				}
-				if (currentLinesLetterCount + currentLettersCount < lineLenght) {
+				if (currentLinesLetterCount + currentLettersCount < lineLength) {
 					currentLinesLetterCount += currentLettersCount;
 					resultString += currentWord;
 				}
@@ -346,7 +346,7 @@ public class Locale
 		return resultString;
 	}
 	
-	public static string GetWrappedString(string key, int lineLenght = 22) 
+	public static string GetWrappedString(string key, int lineLength = 22) 
 	{
 		string source = GetString(key);	
 		string dest = string.Empty;
@@ -355,7 +355,7 @@ public class Locale
 		string[] lines = source.Split('\n');
 		for (int i = 0; i < lines.Length; i++) 
 		{
-			dest += WrapLine(lines[i], lineLenght);
+			dest += WrapLine(lines[i], lineLength);
 			if (i < lines.Length - 1) 
 			{
 				dest += "\n";
@@ -365,9 +365,9 @@ public class Locale
 		return dest;
 	}
 
-	public static int GetWrappedStringLines(string key, int lineLenght) 
+	public static int GetWrappedStringLines(string key, int lineLength) 
 	{
-		string wrappedString = GetWrappedString(key, lineLenght);
+		string wrappedString = GetWrappedString(key, lineLength);
 		return GetStringLines(wrappedString);
 	}
 
@@ -392,13 +392,13 @@ public class Locale
 	/// Does nothing until a font has loaded. Assigning the font's material as well is needed for
 	/// TextMesh to render the new glyphs.
 	/// </summary>
-	public static void SetFonts(GameObject tartgetObject)
+	public static void SetFonts(GameObject targetObject)
 	{
 		if (currentFont == null) {
 			return;
 		}
 
-		TextMesh[] tmArray = tartgetObject.GetComponentsInChildren<TextMesh>();
+		TextMesh[] tmArray = targetObject.GetComponentsInChildren<TextMesh>();
 
 		foreach (TextMesh tm in tmArray)
 		{

@@ -28,7 +28,7 @@ public class RewardInfo : UIInteractiveWindow {
 
 		// %1 is replaced by the star count needed for the next reward.
 		string objectiveText = Locale.GetWrappedString("STARS_REWARD_OBJECTIVE", 28);
-		textRewardObjective.text = objectiveText.Replace("%1",RewardManager.Instance.getNextButterlfyReward().Threshold.ToString());
+		textRewardObjective.text = objectiveText.Replace("%1",RewardManager.Instance.getNextButterflyReward().Threshold.ToString());
 
 
 		textRewardTitle.text = Locale.GetWrappedString("STARS_REWARD_TITLE", 28);
@@ -46,7 +46,7 @@ public class RewardInfo : UIInteractiveWindow {
 	private void DisplayPowerup()
 	{
 		// An unmatched reward item only logs an error and leaves the sprite as it was.
-		switch (RewardManager.Instance.getNextButterlfyReward().Item)
+		switch (RewardManager.Instance.getNextButterflyReward().Item)
 		{
 		case RewardManager.RewardItem.MovesPowerup:
 			transform.FindChild("PowerupSprite").GetComponent<SpriteRenderer>().sprite = addMovesSprite;

@@ -20,7 +20,7 @@ public class RewardManager {
 	private static RewardManager instance;
 	public Reward ActiveReward;
 	
-	public Reward getNextButterlfyReward()
+	public Reward getNextButterflyReward()
 	{
 		int stars = 0;
 		

@@ -19,7 +19,7 @@ public class StoreMenu : UIInteractiveWindow
 	public const int TAB_MOVES = 4;
 	public const int TAB_MICE = 1;
 	public const int TAB_TIME = 5;
-	public const int TAB_BUTTERLY = 3;
+	public const int TAB_BUTTERFLY = 3;
 	public const int TAB_WISH_MAGIC = 2;
 	public const int TAB_BUNDLES = 6;
 
@@ -72,7 +72,7 @@ public class StoreMenu : UIInteractiveWindow
 			case InAppPurchase.Product.butterflyMedium:
 			case InAppPurchase.Product.butterflyLarge:
 			case InAppPurchase.Product.butterflyXLarge:
-				return productIcons[TAB_BUTTERLY];
+				return productIcons[TAB_BUTTERFLY];
 			case InAppPurchase.Product.miceSmall:
 			case InAppPurchase.Product.miceMedium:
 			case InAppPurchase.Product.miceLarge:
@@ -164,11 +164,11 @@ public class StoreMenu : UIInteractiveWindow
 		};
 		tab_buttons[TAB_TIME].transform.FindChild("quantity").gameObject.GetComponent<TextMesh>().text = PowerupManager.Instance.GetPowerupCount(Powerup.Types.AddTime).ToString();
 		
-		tab_buttons[TAB_BUTTERLY].OnPress = delegate
+		tab_buttons[TAB_BUTTERFLY].OnPress = delegate
 		{
-			this.SetTab(TAB_BUTTERLY);
+			this.SetTab(TAB_BUTTERFLY);
 		};
-		tab_buttons[TAB_BUTTERLY].transform.FindChild("quantity").gameObject.GetComponent<TextMesh>().text = PowerupManager.Instance.GetPowerupCount(Powerup.Types.ButterflyTile).ToString();
+		tab_buttons[TAB_BUTTERFLY].transform.FindChild("quantity").gameObject.GetComponent<TextMesh>().text = PowerupManager.Instance.GetPowerupCount(Powerup.Types.ButterflyTile).ToString();
 		
 		tab_buttons[TAB_WISH_MAGIC].OnPress = delegate
 		{
@@ -246,7 +246,7 @@ public class StoreMenu : UIInteractiveWindow
 		this.tab_descriptions[TAB_MOVES] = Locale.GetWrappedString("STORE_DESCRIPTION_PLUS_5_MOVES", 32);
 		this.tab_descriptions[TAB_MICE] = Locale.GetWrappedString("STORE_DESCRIPTION_MICE", 32);
 		this.tab_descriptions[TAB_TIME] = Locale.GetWrappedString("STORE_DESCRIPTION_CLOCK", 32);
-		this.tab_descriptions[TAB_BUTTERLY] = Locale.GetWrappedString("STORE_DESCRIPTION_BUTTERFLY", 32);
+		this.tab_descriptions[TAB_BUTTERFLY] = Locale.GetWrappedString("STORE_DESCRIPTION_BUTTERFLY", 32);
 		this.tab_descriptions[TAB_WISH_MAGIC] = Locale.GetWrappedString("STORE_DESCRIPTION_WAND", 32);
 		this.tab_descriptions[TAB_BUNDLES] = Locale.GetWrappedString("STORE_DESCRIPTION_BUNDLE", 32);
 	}
@@ -352,7 +352,7 @@ public class StoreMenu : UIInteractiveWindow
 			case Powerup.Types.WishMagicTile:
 				return TAB_WISH_MAGIC;
 			case Powerup.Types.ButterflyTile:
-				return TAB_BUTTERLY;
+				return TAB_BUTTERFLY;
 		}
 		// Powerup types not listed map to the bundles tab, which IsAvailable always reports as
 		// unavailable.

@@ -563,10 +563,10 @@ public class UserData
         Stream stream = File.OpenRead(fullPath);
         BinaryReader reader = new BinaryReader(stream);
 
-        long lenght = stream.Length;
+        long length = stream.Length;
 
         // Files too short for the version or CRC are treated as corrupt and the profile is reset.
-        if (lenght < sizeof(int))
+        if (length < sizeof(int))
         {
             Debug.LogError("Not enough bytes to read version");
             reader.Close();
@@ -600,7 +600,7 @@ public class UserData
 	        }
         }
 
-        if (lenght < (sizeof(int) + sizeof(uint)))
+        if (length < (sizeof(int) + sizeof(uint)))
         {
             Debug.LogError("Not enough bytes to read crc");
             reader.Close();
@@ -615,9 +615,9 @@ public class UserData
         
         // The buffer keeps the full file length with the header bytes left as zero so offsets
         // below match file positions, and the CRC is computed from offset 8 just as when saving.
-        byte[] bytes = new byte[lenght];
+        byte[] bytes = new byte[length];
         
-        reader.Read(bytes, sizeof(int) + sizeof(uint), (int)(lenght - (sizeof(int) + sizeof(uint))));            
+        reader.Read(bytes, sizeof(int) + sizeof(uint), (int)(length - (sizeof(int) + sizeof(uint))));            
         
         Crc32 crc = new Crc32();
         uint computedCrc = crc.ComputeChecksum(bytes, sizeof(int) + sizeof(uint));

@@ -4,7 +4,7 @@ using System;
 using LitJson;
 
 /// <summary>
-/// The JSON form of a tutorial step; the step's data and checks are in TutorialStepData.2.cs.
+/// The JSON form of a tutorial step; the step's data and checks are in TutorialStepData.Steps.cs.
 /// pathData is kept for the JSON only: the pointer path is read from layerData.
 /// </summary>
 public partial class TutorialStepData : Serializable

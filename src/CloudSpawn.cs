@@ -359,15 +359,15 @@ public class CloudSpawn : MonoBehaviour
             bool backgroundWasHidden = false;
                 // GetComponentInChildren skips inactive objects, so a hidden background is turned
                 // on to read its sprite size and turned off after.
-                SpriteRenderer backgrounds = background.GetComponentInChildren<SpriteRenderer>();
-                if (backgrounds == null)
+                SpriteRenderer backgroundRenderer = background.GetComponentInChildren<SpriteRenderer>();
+                if (backgroundRenderer == null)
                 {
                                         background.gameObject.SetActive(true);
                     backgroundWasHidden = true;
-                    backgrounds = background.GetComponentInChildren<SpriteRenderer>();
+                    backgroundRenderer = background.GetComponentInChildren<SpriteRenderer>();
                 }
-            narrowCameraRatio = cameraReferenceWidth / backgrounds.sprite.bounds.size.x;
-            wideCameraRatio = cameraReferenceHeight / backgrounds.sprite.bounds.size.y;
+            narrowCameraRatio = cameraReferenceWidth / backgroundRenderer.sprite.bounds.size.x;
+            wideCameraRatio = cameraReferenceHeight / backgroundRenderer.sprite.bounds.size.y;
             
             float backGroundRatio = (narrowCameraRatio < wideCameraRatio) ? wideCameraRatio : narrowCameraRatio;
             // Divided by cameraRatio because the background is a child of the already scaled

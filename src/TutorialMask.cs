@@ -201,11 +201,11 @@ public class TutorialMask : MonoBehaviour
 			
 			// Resetting scale first makes the bounds below report the unscaled size.
 			dimMask.transform.localScale = new Vector3(1, 1, 1);
-			float scaleV = horizontalSize / dimMask.renderer.bounds.size.x;
-			float scaleH = verticalSize / dimMask.renderer.bounds.size.y;
+			float scaleX = horizontalSize / dimMask.renderer.bounds.size.x;
+			float scaleY = verticalSize / dimMask.renderer.bounds.size.y;
 			
-			float scale = scaleV < scaleH ? scaleH : scaleV;
-			dimMask.transform.localScale = new Vector3(scaleV, scaleH, 1);
+			float scale = scaleX < scaleY ? scaleY : scaleX;
+			dimMask.transform.localScale = new Vector3(scaleX, scaleY, 1);
 
 			oldScreenWidth = Screen.width;
 			oldScreenHeight = Screen.height;

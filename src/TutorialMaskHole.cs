@@ -100,16 +100,16 @@ public class TutorialMaskHole : MonoBehaviour
 		mask.transform.position = pos;
 		
 		// Scale
-		Bounds bb = mask.renderer.bounds;
+		Bounds maskBounds = mask.renderer.bounds;
 		// Scales the mask to the combined bounds, then pads by 1.75, e.g. a 2-unit-wide target
 		// over a 1-unit mask gives scale 3.5.
-		float scaleX = (maxV.x - minV.x) / bb.size.x;
-		float scaleY = (maxV.y - minV.y) / bb.size.y;
+		float scaleX = (maxV.x - minV.x) / maskBounds.size.x;
+		float scaleY = (maxV.y - minV.y) / maskBounds.size.y;
 
-		Vector3 xscale = new Vector3 (scaleX * 1.75f, scaleY * 1.75f, 1.0f);
+		Vector3 paddedScale = new Vector3 (scaleX * 1.75f, scaleY * 1.75f, 1.0f);
 		
-		mask.gameObject.transform.localScale = xscale;
-		hole.gameObject.transform.localScale = xscale;
+		mask.gameObject.transform.localScale = paddedScale;
+		hole.gameObject.transform.localScale = paddedScale;
 	}
 
 	void Activate ( bool active )

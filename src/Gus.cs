@@ -29,20 +29,20 @@ public class Gus : UIPowerup {
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x + 0.1f, gameObject.transform.localScale.x + 0.1f, 1f);
 			down = true;
 			
-			GameObject pg = transform.Find("PoweupGlow").gameObject;
-			GameObject pg1 = transform.Find("PoweupGlow1").gameObject;
-			pg.SetActive(true);
-			pg1.SetActive(true);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(true);
+			glow1.SetActive(true);
 		}
 		else {
 			if(down)
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x - 0.1f, gameObject.transform.localScale.x - 0.1f, 1f);
 			down = false;
 			
-			GameObject pg = transform.Find("PoweupGlow").gameObject;
-			GameObject pg1 = transform.Find("PoweupGlow1").gameObject;
-			pg.SetActive(false);
-			pg1.SetActive(false);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(false);
+			glow1.SetActive(false);
 		}
 		
 		Animator anim = GetComponentInChildren<Animator>();
@@ -78,9 +78,9 @@ public class Gus : UIPowerup {
         	
         	Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.power_up_gus_sfx);
         	// Moved 5 units along -z from the target tile.
-        	GameObject so = Instantiate(gusPrefab, target.transform.position + Vector3.back * 5.0f, Quaternion.identity) as GameObject;
+        	GameObject gus = Instantiate(gusPrefab, target.transform.position + Vector3.back * 5.0f, Quaternion.identity) as GameObject;
         	ActionStarted();
-        	StartCoroutine( UpdateGus(so, target));
+        	StartCoroutine( UpdateGus(gus, target));
         }
     }
 	
@@ -100,7 +100,7 @@ public class Gus : UIPowerup {
 		
 		yield return new WaitForSeconds(0.4f);
 		
-		GameObject so = Instantiate(puffPrefab, new Vector3(gus.transform.position.x, gus.transform.position.y, gus.transform.position.z), Quaternion.identity) as GameObject;
+		GameObject puff = Instantiate(puffPrefab, new Vector3(gus.transform.position.x, gus.transform.position.y, gus.transform.position.z), Quaternion.identity) as GameObject;
 		
 		GridCoord coord = t.GridPos;
 		// The area is re-read after the delays, so the tiles that break can differ from those
@@ -115,7 +115,7 @@ public class Gus : UIPowerup {
 		}
 		
 		yield return new WaitForSeconds(2.75f);
-		Destroy(so);
+		Destroy(puff);
 		Destroy(gus);
 		iTween.ScaleTo(icon, Vector3.one, 0.3f);
 		Finished();

@@ -36,20 +36,20 @@ public class Jacqueline : UIPowerup
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x + 0.1f, gameObject.transform.localScale.x + 0.1f, 1);
 			}
 			down = true;
-			GameObject gl = transform.Find("PoweupGlow").gameObject;
-			GameObject gl1 = transform.Find("PoweupGlow1").gameObject;
-			gl.SetActive(true);
-			gl1.SetActive(true);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(true);
+			glow1.SetActive(true);
 		}else{
 			// Only shrink if we grew, so repeated deactivate calls never shrink the icon twice.
 			if(down){
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x - 0.1f, gameObject.transform.localScale.x - 0.1f, 1);
 			}
 			down = false;
-			GameObject gl = transform.Find("PoweupGlow").gameObject;
-			GameObject gl1 = transform.Find("PoweupGlow1").gameObject;
-			gl.SetActive(false);
-			gl1.SetActive(false);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(false);
+			glow1.SetActive(false);
 		}
 		
 		
@@ -93,13 +93,13 @@ public class Jacqueline : UIPowerup
 		
 		// Input is taken once; inputDone blocks further picks until the next activation resets
 		// state.
-		BaseTile o = gameLogic.GetValidPowerupTile();
-		if(o != null) {
+		BaseTile target = gameLogic.GetValidPowerupTile();
+		if(target != null) {
 			ActionStarted();
 			// Always vertical here, so only the column branch of SpawnJacqueline runs from this
 			// path.
-			SpawnJacqueline(o.GridPos, false);
-			firstSelection = o;	
+			SpawnJacqueline(target.GridPos, false);
+			firstSelection = target;	
 			inputDone = true;
 		}
 	}

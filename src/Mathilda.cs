@@ -26,19 +26,19 @@ public class Mathilda : UIPowerup
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x + 0.1f, gameObject.transform.localScale.x + 0.1f, 1);
 			}
 			down = true;
-			GameObject gl = transform.Find("PoweupGlow").gameObject;
-			GameObject gl1 = transform.Find("PoweupGlow1").gameObject;
-			gl.SetActive(true);
-			gl1.SetActive(true);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(true);
+			glow1.SetActive(true);
 		}else{
 			if(down){
 				gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x - 0.1f, gameObject.transform.localScale.x - 0.1f, 1);
 			}
 			down = false;
-			GameObject gl = transform.Find("PoweupGlow").gameObject;
-			GameObject gl1 = transform.Find("PoweupGlow1").gameObject;
-			gl.SetActive(false);
-			gl1.SetActive(false);
+			GameObject glow = transform.Find("PoweupGlow").gameObject;
+			GameObject glow1 = transform.Find("PoweupGlow1").gameObject;
+			glow.SetActive(false);
+			glow1.SetActive(false);
 		}
 		
 		
@@ -56,13 +56,13 @@ public class Mathilda : UIPowerup
 		if(inputDone)
 			return;
 		
-		BaseTile o = gameLogic.GetValidPowerupTile();
+		BaseTile target = gameLogic.GetValidPowerupTile();
 		// Tiles with no colour are rejected because their colour is what gets copied to the
 		// neighbours.
-		if(o != null && o.TileColor != TileColors.None)
+		if(target != null && target.TileColor != TileColors.None)
 		{
-			o.Selected = true;
-			GridCoord coord = o.GridPos;
+			target.Selected = true;
+			GridCoord coord = target.GridPos;
 			for(int i = coord.row-1; i <= coord.row+1; i++)
 			{
 				for(int j = coord.col-1; j <= coord.col+1; j++)
@@ -80,10 +80,10 @@ public class Mathilda : UIPowerup
 			inputDone = true;
 			
             Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.power_up_matilda_sfx);
-			GameObject mathilda = Instantiate(mathildaPrefab, o.transform.position + (Vector3.back * 5), Quaternion.identity) as GameObject;
+			GameObject mathilda = Instantiate(mathildaPrefab, target.transform.position + (Vector3.back * 5), Quaternion.identity) as GameObject;
 			
 			ActionStarted();
-			StartCoroutine(UpdateMathilda(mathilda, o));
+			StartCoroutine(UpdateMathilda(mathilda, target));
 		}
 	}
 	

@@ -78,11 +78,11 @@ public class Teddy : UIPowerup
 			// activation.
 			inputDone = true;
 			Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.power_up_teddy_sfx, false);
-			GameObject toSpawn = Instantiate(teddyPrefab,t.transform.position + Vector3.back * 5, Quaternion.identity) as GameObject;
+			GameObject teddy = Instantiate(teddyPrefab,t.transform.position + Vector3.back * 5, Quaternion.identity) as GameObject;
 			// Called after spawning so the icon deactivates and the board is told the action began
 			// before the coroutine runs.
 			ActionStarted();	
-			StartCoroutine(UpdateTeddy(toSpawn,t));
+			StartCoroutine(UpdateTeddy(teddy,t));
 		}
 	}
 
@@ -118,14 +118,14 @@ public class Teddy : UIPowerup
 		GameObject puff2 = Instantiate(puffPrefab,new Vector3(teddy.transform.position.x - 1.5f,teddy.transform.position.y + 1.85f,teddy.transform.position.z),Quaternion.identity) as GameObject;
 		puff2.GetComponent<ParticleSystem>().Play();
 
-		GameObject puff3 = Instantiate(trailPrefab,new Vector3(teddy.transform.position.x - 1.5f,teddy.transform.position.y + 1.85f,teddy.transform.position.z),Quaternion.identity) as GameObject;
-		puff3.GetComponent<ParticleSystem>().Play();
+		GameObject topTrail = Instantiate(trailPrefab,new Vector3(teddy.transform.position.x - 1.5f,teddy.transform.position.y + 1.85f,teddy.transform.position.z),Quaternion.identity) as GameObject;
+		topTrail.GetComponent<ParticleSystem>().Play();
 
 		// The trail travels along a three-point curve from the puff to a spot up and to the left
 		// of the teddy, e.g. offsets (-1.5, 1.85), (-3.5, 4), (-5.5, 4.5).
 		Vector3 dest = new Vector3(teddy.transform.position.x - 5.5f,teddy.transform.position.y + 4.5f,teddy.transform.position.z);
 		Vector3[] top_path = new Vector3[]{puff2.transform.position,new Vector3(teddy.transform.position.x - 3.5f ,teddy.transform.position.y + 4f,teddy.transform.position.z),dest};
-		iTween.MoveTo(puff3,iTween.Hash("position",dest,"time",0.3f,"path",top_path));
+		iTween.MoveTo(topTrail,iTween.Hash("position",dest,"time",0.3f,"path",top_path));
 
 		yield return new WaitForSeconds(0.02f);
 		
@@ -136,7 +136,7 @@ public class Teddy : UIPowerup
 		iTween.ScaleTo(icon,Vector3.one*0.84f,0.3f);
 
 		yield return new WaitForSeconds(1f);
-		Destroy(puff3);
+		Destroy(topTrail);
 		
 		Destroy(puff2);
 		// Runs last, after every spawned object is destroyed, because it consumes the powerup and

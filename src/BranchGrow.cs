@@ -102,7 +102,7 @@ public class BranchGrow : MonoBehaviour {
 			
 			// Links start half a branchGrowDelay apart; with 0.9 the third link (i = 2) waits
 			// 0.9s.
-			float delayTime = branchGrowDelay * i / (float)2;
+			float delayTime = branchGrowDelay * i / 2f;
 			
 			// ScaleFrom animates from zero back to the scale set in the scene, so the authored
 			// size is the end state.

@@ -176,10 +176,10 @@ public class AudioManager : Singleton<AudioManager>
 
             if (musicEnabled)
             {
-                bool v = IsUserMusicPlaying();
-                if (user_music_playing != v)
+                bool isPlaying = IsUserMusicPlaying();
+                if (user_music_playing != isPlaying)
                 {
-                    user_music_playing = v;
+                    user_music_playing = isPlaying;
 
                     if (user_music_playing)
                     {

@@ -40,8 +40,8 @@ public class FPSDisplay : MonoBehaviour
         if(timeleft <= 0.0) {
 
             float fps = accum/frames;
-            string format = System.String.Format("{0:F2} FPS",fps);
-            fpsText.text = format;
+            string text = System.String.Format("{0:F2} FPS",fps);
+            fpsText.text = text;
 			
             if(fps < redWarning)
 				fpsText.color = Color.red;

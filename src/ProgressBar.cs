@@ -58,7 +58,7 @@ public class ProgressBar : MonoBehaviour
             // first step gives 0.109.
             displayedPercent = Mathf.Lerp(displayedPercent, targetPercent, 0.1f);
 
-            SpriteRenderer sr = GetComponent<SpriteRenderer>() as SpriteRenderer;
+            SpriteRenderer sr = GetComponent<SpriteRenderer>();
 
             sr.materials[0].SetTextureScale("_MainTex", new Vector2(displayedPercent, 1f));
             // Texture tiling and x scale shrink together, so the texture is cropped rather than

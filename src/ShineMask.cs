@@ -40,9 +40,9 @@ public class ShineMask : MonoBehaviour {
 	IEnumerator UpdateShine()
 	{
 		float timeSlice = totalTime/timeSteps;
-		// Each pass moves the offset by (1,-1)/timeSteps from (0.6,-0.6) to (-0.4,0.4) over
+		// Each pass moves the offset by (-1,1)/timeSteps from (0.6,-0.6) to (-0.4,0.4) over
 		// totalTime.
-		Vector2 speed = (Vector2.up - Vector2.right)/(float)timeSteps;
+		Vector2 speed = (Vector2.up - Vector2.right)/timeSteps;
 		while (true)
 		{
 			offset = new Vector2(0.6f,-0.6f);

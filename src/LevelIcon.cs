@@ -38,7 +38,7 @@ public class LevelIcon : MonoBehaviour
     public void UpdateVisuals()
     {
         // Number is shown only while the last unlocked level is below 100.
-        if(100 > UserData.Instance.lastLevelUnlocked)
+        if(UserData.MAX_LEVELS > UserData.Instance.lastLevelUnlocked)
         {
             SetLevelText("" + levelNum);
         }

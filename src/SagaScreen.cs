@@ -159,7 +159,7 @@ public class SagaScreen : MonoBehaviour {
 
 	public void OnUnlockNext() { 
 		// Levels unlock one at a time, up to 100.
-		if (UserData.Instance.lastLevelUnlocked < 100 && GlobalVars.unlockNextLevelAnim == false) {
+		if (UserData.Instance.lastLevelUnlocked < UserData.MAX_LEVELS && GlobalVars.unlockNextLevelAnim == false) {
 			UserData.Instance.lastLevelUnlocked++;
 			levels.GetLevelList().PopulateLevelList();
 			levels.GetLevelList().UpdateLevelListVisuals();
@@ -178,7 +178,7 @@ public class SagaScreen : MonoBehaviour {
 			return;
 		LevelManager.SetCurrentLevel( level, false );
 		// Levels above 100 get the ending message and no prompt.
-		if (level <= 100) {
+		if (level <= UserData.MAX_LEVELS) {
 			if (Singleton<UIManager>.Instance.teaiInchisDinIcs == false) { //daca teai inchis dincolo, fara prompt
 				Singleton<UIManager>.Instance.teaiInchisDinIcs = false;
 				isLoading = true;
@@ -186,7 +186,7 @@ public class SagaScreen : MonoBehaviour {
 				                                              delegate() { isLoading = false; }, level);
 			}
 		}
-		if (level > 100) // oprit cand terminam jocul
+		if (level > UserData.MAX_LEVELS) // oprit cand terminam jocul
 		{ 
 			Singleton<UIManager>.Instance.ShowTimedMessage(Locale.GetWrappedString("ENDING_MESSAGE", 32), 4f);
 		}
@@ -293,7 +293,7 @@ public class SagaScreen : MonoBehaviour {
 			}
 			if (hit != null && !hit.isLocked) {
 				// Icons above level 100 show the ending message instead of a prompt.
-				if (hit.levelNum > 100) {
+				if (hit.levelNum > UserData.MAX_LEVELS) {
 					Singleton<UIManager>.Instance.ShowTimedMessage(Locale.GetWrappedString("ENDING_MESSAGE", 32), 4f);
 				} else {
 					LevelManager.SetCurrentLevel(hit.levelNum, false);

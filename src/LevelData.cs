@@ -241,16 +241,14 @@ public class LevelData {
     		
     	XmlNodeList allProps = properties.ChildNodes;
     	
-    	// slotData is read from the layer named "Slots" and tileData from the layer named "Tiles",
-    	// as assigned below.
-    	XmlNode slotLayer = FindNode(mapNode.ChildNodes, "layer", "Tiles");
+    	XmlNode tileLayer = FindNode(mapNode.ChildNodes, "layer", "Tiles");
     	XmlNode specialLayer = FindNode(mapNode.ChildNodes, "layer", "Specials");
-    	XmlNode tileLayer = FindNode(mapNode.ChildNodes, "layer", "Slots");
+    	XmlNode slotLayer = FindNode(mapNode.ChildNodes, "layer", "Slots");
 
 		// The layers are parsed before the properties because the slot, trapped, paw and blocker
 		// targets are counted from them.
-		slotData = GetLayerData(tileLayer);
-		tileData = GetLayerData(slotLayer);
+		slotData = GetLayerData(slotLayer);
+		tileData = GetLayerData(tileLayer);
 		specialTileData = GetLayerData(specialLayer);
 
 		// Every property needs both "name" and "value" attributes. Properties are applied in file

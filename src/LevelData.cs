@@ -153,10 +153,10 @@ public class LevelData {
     int [,] GetLayerData(XmlNode layerNode) {
     	XmlNode dataNode = FindNode(layerNode.ChildNodes, "data");
     	
-    	int senseWidth = int.Parse(GetAttribute(layerNode, "width"));
-		int senseHeight = int.Parse(GetAttribute(layerNode, "height"));
+    	int width = int.Parse(GetAttribute(layerNode, "width"));
+		int height = int.Parse(GetAttribute(layerNode, "height"));
 		
-		int[,] returnData = new int[senseHeight, senseWidth];
+		int[,] returnData = new int[height, width];
 		
 		string tileString = dataNode.InnerText;
 		// The text starts with a line break, so splitting gives an empty first entry and row r is
@@ -164,12 +164,12 @@ public class LevelData {
 		// 2.
 		string[] allRows = tileString.Split('\n');
 		
-		for(int row = 0; row < senseHeight; row++) {
+		for(int row = 0; row < height; row++) {
 			//note that allRows contains data at index+1. 0 index is an empty string
 			string rowString = allRows[row + 1];
 			string[] cols = rowString.Split(',');
 			
-			for(int col = 0; col < senseWidth; col++) {
+			for(int col = 0; col < width; col++) {
 				// Any blank or non-numeric cell makes int.Parse throw; entries past the width are
 				// ignored.
 				int val = int.Parse(cols[col]);
@@ -253,8 +253,8 @@ public class LevelData {
 
 		// Every property needs both "name" and "value" attributes. Properties are applied in file
 		// order, so a repeated key adds another condition or overwrites the earlier value.
-		for(int planardata = 0; planardata < allProps.Count; planardata++) {
-    		XmlNode singleProp = allProps[planardata];
+		for(int propIndex = 0; propIndex < allProps.Count; propIndex++) {
+    		XmlNode singleProp = allProps[propIndex];
     		string propName = singleProp.Attributes.GetNamedItem("name").InnerText;
     		string propValue = singleProp.Attributes.GetNamedItem("value").InnerText;
 
@@ -489,47 +489,47 @@ public class LevelData {
 		});
 		
 		if(tutorialSteps != null) {
-			for(int planardata = 0; planardata < tutorialSteps.Length; planardata++) {
-				XmlNode layer = FindNode(mapNode.ChildNodes, "layer", "Tutorial" + planardata);
-				tutorialSteps[planardata] = new TutorialStepData();
-				tutorialSteps[planardata].layerData = GetLayerData(layer);
-				tutorialSteps[planardata].text = GetLayerProperty(layer, "Text");
-				if(tutorialSteps[planardata].text != null) {
+			for(int step = 0; step < tutorialSteps.Length; step++) {
+				XmlNode layer = FindNode(mapNode.ChildNodes, "layer", "Tutorial" + step);
+				tutorialSteps[step] = new TutorialStepData();
+				tutorialSteps[step].layerData = GetLayerData(layer);
+				tutorialSteps[step].text = GetLayerProperty(layer, "Text");
+				if(tutorialSteps[step].text != null) {
 					// Tutorial text is wrapped at 45 characters.
-					tutorialSteps[planardata].text = Locale.GetWrappedString(tutorialSteps[planardata].text, 45);	
+					tutorialSteps[step].text = Locale.GetWrappedString(tutorialSteps[step].text, 45);	
 				}
 				// These flags are true whenever the property exists, whatever its value.
-				tutorialSteps[planardata].needsMagicShape = GetLayerProperty(layer, "MagicShape") != null;
+				tutorialSteps[step].needsMagicShape = GetLayerProperty(layer, "MagicShape") != null;
 				string powerType = GetLayerProperty(layer, "Powerup");
 				if(powerType == null) {
-					tutorialSteps[planardata].forcePowerup = false;
+					tutorialSteps[step].forcePowerup = false;
 				} else {
-					tutorialSteps[planardata].forcePowerup = true;
-					tutorialSteps[planardata].forcePowerupType = PowerupManager.Instance.GetTypeByString(powerType);
+					tutorialSteps[step].forcePowerup = true;
+					tutorialSteps[step].forcePowerupType = PowerupManager.Instance.GetTypeByString(powerType);
 				}
-				tutorialSteps[planardata].skipByTap = GetLayerProperty(layer, "TapToSkip") != null;
-				tutorialSteps[planardata].rainbow = GetLayerProperty(layer, "Rainbow") != null;
+				tutorialSteps[step].skipByTap = GetLayerProperty(layer, "TapToSkip") != null;
+				tutorialSteps[step].rainbow = GetLayerProperty(layer, "Rainbow") != null;
 				string tutMask = GetLayerProperty(layer, "TutorialMask");
 				if(tutMask != null) {
 					// Unrecognised mask names stay at -1, the same as having no mask.
-					tutorialSteps[planardata].mask = -1;
+					tutorialSteps[step].mask = -1;
 					if(tutMask == "Moves"){
-						tutorialSteps[planardata].mask = 0;
+						tutorialSteps[step].mask = 0;
 					}
 					if(tutMask == "Objectives") {
-						tutorialSteps[planardata].mask = 1;
+						tutorialSteps[step].mask = 1;
 					}
 					if(tutMask == "PowerUp1") {
-						tutorialSteps[planardata].mask = 2;
+						tutorialSteps[step].mask = 2;
 					}
 					if(tutMask == "PowerUp2") {
-						tutorialSteps[planardata].mask = 3;
+						tutorialSteps[step].mask = 3;
 					}
 					if(tutMask == "PowerUp3") {
-						tutorialSteps[planardata].mask = 4;
+						tutorialSteps[step].mask = 4;
 					}
 				} else {
-					tutorialSteps[planardata].mask = -1;
+					tutorialSteps[step].mask = -1;
 				}
 			}
 		}

@@ -514,19 +514,19 @@ public class LevelData {
 					// Unrecognised mask names stay at -1, the same as having no mask.
 					tutorialSteps[step].mask = -1;
 					if(tutMask == "Moves"){
-						tutorialSteps[step].mask = 0;
+						tutorialSteps[step].mask = TutorialStepData.MOVES_MASK;
 					}
 					if(tutMask == "Objectives") {
-						tutorialSteps[step].mask = 1;
+						tutorialSteps[step].mask = TutorialStepData.OBJECTIVES_MASK;
 					}
 					if(tutMask == "PowerUp1") {
-						tutorialSteps[step].mask = 2;
+						tutorialSteps[step].mask = TutorialStepData.POWER1_MASK;
 					}
 					if(tutMask == "PowerUp2") {
-						tutorialSteps[step].mask = 3;
+						tutorialSteps[step].mask = TutorialStepData.POWER2_MASK;
 					}
 					if(tutMask == "PowerUp3") {
-						tutorialSteps[step].mask = 4;
+						tutorialSteps[step].mask = TutorialStepData.POWER3_MASK;
 					}
 				} else {
 					tutorialSteps[step].mask = -1;

@@ -297,8 +297,8 @@ public class LevelData {
 				case "LevelGoalString":
 					levelGoal = propValue;
 					if(levelGoal != null) {
-						// SLOT_COLOR_END is passed here as the wrap width, which is the number 36.
-						levelGoal = Locale.GetWrappedString(levelGoal, SLOT_COLOR_END);
+						// The level goal text is wrapped at 36 characters.
+						levelGoal = Locale.GetWrappedString(levelGoal, 36);
 					}
 				break;
 				

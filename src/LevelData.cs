@@ -193,11 +193,9 @@ public class LevelData {
     // find # of tiles within layer of type
     int ItemCount(int[,] layer, int type) {
     	int ret = 0;
-		int currentType = -1;
 
 		foreach (int i in layer) {
-			currentType = i;
-		    if(currentType == type) {
+		    if(i == type) {
 		    	ret++;
 		    }
 		}
@@ -376,7 +374,6 @@ public class LevelData {
 				// number of entries throws on the missing count, and an unknown colour name keeps
 				// TileColors.None.
 				case "TargetColors":
-					int goalCount = 0;
 					string [] colorsAndCounts = propValue.Split(',');
 					for(int goal = 0; goal < colorsAndCounts.Length; goal += 2) {
 						
@@ -409,7 +406,6 @@ public class LevelData {
 			    		if(colTarget > 0) {
 			    			winConditionsTiles.Add(new WinConditionTiles(typeof(NormalTile), val, colTarget));
 			    		}
-						goalCount++;
 					}
 				break;
 				

@@ -17,7 +17,7 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	public static void ReloadCurrentLevel()
 	{
-		bool bDownloadedPackLevel = false;
+		bool bResourceLevel = false;
 		string sLevelDownloadedFile = LevelsServerManager.Instance.GetLevelFilePath(currentLevelFGM, 
 			                                                                        currentLevelIndex.ToString("D2"));
 		
@@ -26,7 +26,7 @@ public class LevelManager : MonoBehaviour
 		{
 			sLevelToBeLoaded = LevelManager.currentLevelFGM ? "Levels/fgm/Level" : "Levels/normal/Level";
 			sLevelToBeLoaded += LevelManager.currentLevelIndex.ToString("D2");
-			bDownloadedPackLevel = true;
+			bResourceLevel = true;
 		}
 		else
 		{
@@ -35,7 +35,7 @@ public class LevelManager : MonoBehaviour
 
 		
 		currentLevelData = new LevelData();
-		currentLevelData.Load(sLevelToBeLoaded , bDownloadedPackLevel);
+		currentLevelData.Load(sLevelToBeLoaded , bResourceLevel);
 	}
 
 	/// <summary>

@@ -89,9 +89,7 @@ public class LevelList : MonoBehaviour {
 						icon.GetComponent<SpriteRenderer>().sprite = levelIcon;
 					}
 
-					int level_number = icon.levelNum; 
-
-					icon.SetLevelText( "" + level_number );
+					icon.SetLevelText( "" + icon.levelNum );
 				}
 			}else{
 				if( icon.levelNum > 100 ){
@@ -104,9 +102,7 @@ public class LevelList : MonoBehaviour {
 					icon.isLocked 	= true;
 					icon.GetComponent<SpriteRenderer>().sprite = lockedLevelIcon;
 
-					int level_number = icon.levelNum; 
-
-					icon.SetLevelText( "" + level_number);
+					icon.SetLevelText( "" + icon.levelNum);
 				}
 			}
 			// Only the current level gets the avatar. It faces the direction of travel, taken from
@@ -122,14 +118,14 @@ public class LevelList : MonoBehaviour {
 					if(i > 0) {
 						float diff = icon.transform.position.x - icons[i-1].transform.position.x;
 						if(diff < 0) { 
-							progressAvatar.transform.localScale = new Vector3(-2.3f, PROGRESS_AVATAR_SCALE, 1);
+							progressAvatar.transform.localScale = new Vector3(-PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 						}else {
 							progressAvatar.transform.localScale = new Vector3(PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 						}
 					}else{
 						float diff = icons[i+1].transform.position.x - icon.transform.position.x;
 						if(diff < 0) {
-							progressAvatar.transform.localScale = new Vector3(-2.3f, PROGRESS_AVATAR_SCALE, 1);
+							progressAvatar.transform.localScale = new Vector3(-PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 						}else {
 							progressAvatar.transform.localScale = new Vector3(PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 						}
@@ -168,7 +164,7 @@ public class LevelList : MonoBehaviour {
 				if(icon_index > 0){
 					float diff = icons[icon_index].transform.position.x - icons[icon_index - 1].transform.position.x;
 					if(diff < 0) { 
-						progressAvatar.transform.localScale = new Vector3(-2.3f, PROGRESS_AVATAR_SCALE, 1);
+						progressAvatar.transform.localScale = new Vector3(-PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 					}else {
 						progressAvatar.transform.localScale = new Vector3(PROGRESS_AVATAR_SCALE, PROGRESS_AVATAR_SCALE, 1);
 					}

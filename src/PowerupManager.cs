@@ -2,13 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// This class should be the only interface to the generic powerups
+/// This class should be the only interface to the generic powerups.
+/// Singleton owning the power-up stock; every change is written back to UserData at once.
 /// </summary>
 public class PowerupManager
 {
-    /// <summary>
-    /// Singleton owning the power-up stock; every change is written back to UserData at once.
-    /// </summary>
     private const int activePowerupNo = 3;
     private const int selectablePowerupsNo = 4;
 
@@ -33,7 +31,7 @@ public class PowerupManager
         for (int i = 0; i < (int)Powerup.Types.Count; ++i)
         {
             Powerup powerup = new Powerup();
-            powerup.Type = (Powerup.Types)(0 + i);
+            powerup.Type = (Powerup.Types)i;
             powerup.Count = 0;
             powerupsList.Add(powerup);
         }
@@ -368,7 +366,7 @@ public class PowerupManager
     /// Applies the lose-condition power-up: +5 moves for AddMoves, otherwise +15 time. Passing true
     /// skips taking it from stock.
     /// </summary>
-    public void UseActivePowerup(bool bogus=false)
+    public void UseActivePowerup(bool free=false)
     {
         ConnectGame gameLogic = GameObject.Find("Board").GetComponent<ConnectGame>();
 		// Requires SetLoseConditionPowerUp to have been called; it is null after SetFixedPowerups.
@@ -382,7 +380,7 @@ public class PowerupManager
 			gameLogic.levelData.loseConditionTime.AddAmount(15);
 			gameLogic.boardVisuals.HighLightMoves();
 		}
-        if (bogus == false)
+        if (free == false)
 		{
 			Instance.RemovePowerup(Instance.GetLoseConditionPowerup().Type);
 		}

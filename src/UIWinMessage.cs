@@ -24,7 +24,7 @@ public class UIWinMessage : UIWindow
     {
         messageText.text = text;
         SpriteRenderer[] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
-        Bounds textBounds = ((TextMesh)(messageText.GetComponentInChildren<TextMesh>())).renderer.bounds;
+        Bounds textBounds = messageText.GetComponentInChildren<TextMesh>().renderer.bounds;
         // The first SpriteRenderer found is treated as the background.
         Bounds spriteBounds = spriteRenderers[0].renderer.bounds; //scale to the background, not the frame
 

@@ -151,12 +151,12 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 	/// Turning availability off also pauses the animator (speed 0) and tints the hidden icon to 25%
 	/// gray; turning it on restores white and speed 1.
 	/// </summary>
-	public void SetAvailable(bool ava, bool lo = false){
+	public void SetAvailable(bool isAvailable, bool isLocked = false){
 		
 		SetObjects();
 		
-		available = ava;
-		locked = lo;
+		available = isAvailable;
+		locked = isLocked;
 		
 		
 		if(available){

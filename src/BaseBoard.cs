@@ -799,7 +799,7 @@ public abstract class BaseBoard : MonoBehaviour
 				// The mask code picks the hole: 0 is the move counter, 1 is the first goal icon,
 				// 2..4 are powerup slots 1..3. Both orientations get a hole. Other non-negative
 				// values, and negative values, clear the mask.
-				if(tutData.mask == 0)
+				if(tutData.mask == TutorialStepData.MOVES_MASK)
 				{
 					GameObject Maskportrait = boardVisuals.moveDisplayPortrait.gameObject;
 					GameObject Masklandscape = boardVisuals.moveDisplayLandscape.gameObject;
@@ -807,12 +807,12 @@ public abstract class BaseBoard : MonoBehaviour
 					tutorialMask.AddHole(Masklandscape.transform.parent.gameObject);
 					tutorialMask.FadeIn();
 				}
-				else if(tutData.mask == 1)
+				else if(tutData.mask == TutorialStepData.OBJECTIVES_MASK)
 				{
 					tutorialMask.AddHole(boardVisuals.goalIcon[0].transform.parent.gameObject);
 					tutorialMask.FadeIn();
 				}
-				else if(tutData.mask == 2)
+				else if(tutData.mask == TutorialStepData.POWER1_MASK)
 				{
 					GameObject powerupFirstLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
 					GameObject powerupFirstPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup1").gameObject;
@@ -820,7 +820,7 @@ public abstract class BaseBoard : MonoBehaviour
 					tutorialMask.AddHole(powerupFirstPortrait);
 					tutorialMask.FadeIn();
 				}
-				else if(tutData.mask == 3)
+				else if(tutData.mask == TutorialStepData.POWER2_MASK)
 				{
 					GameObject powerupSecondLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
 					GameObject powerupSecondPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup2").gameObject;
@@ -828,7 +828,7 @@ public abstract class BaseBoard : MonoBehaviour
 					tutorialMask.AddHole(powerupSecondPortrait);
 					tutorialMask.FadeIn();
 				}
-				else if(tutData.mask == 4)
+				else if(tutData.mask == TutorialStepData.POWER3_MASK)
 				{
 					GameObject powerupThirdLandscape = boardVisuals.powerupMenuLandscape.transform.Find("PowerupMenuContainer/Powerup3").gameObject;
 					GameObject powerupThirdPortrait = boardVisuals.powerupMenuPortrait.transform.Find("PowerupMenuContainer/Powerup3").gameObject;

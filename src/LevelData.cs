@@ -472,7 +472,7 @@ public class LevelData {
 	    TryAddPowerup(gamePlayPowerups, "Teddy");
 	    PowerupManager.Instance.SetSelectablePowerups(gamePlayPowerups.ToArray());
 	    PowerupManager.Instance.EnforcePowerupSelection(fixedMousePowerup);
-	    PowerupManager.Instance.SetPreferedPowerupSelection(defaultMousePowerup);
+	    PowerupManager.Instance.SetPreferredPowerupSelection(defaultMousePowerup);
 	
 	    // forced mouse powerup is overriden, disabled if we need to
 	    if (fixedMousePowerup != string.Empty) {

@@ -535,14 +535,14 @@ public class LevelPlay : UIInteractiveWindow {
 			powerupButtons[3].OnPress += SelectPowerup4;
 
 			int enforced = PowerupManager.Instance.GetEnforcedPowerupSelection();
-			int prefered = PowerupManager.Instance.GetPreferedPowerupSelection();
+			int preferred = PowerupManager.Instance.GetPreferredPowerupSelection();
 			
 			// Priority is the enforced choice, then the preferred choice, then the first non-null
 			// helper. The fallback loop assumes the list holds at least four entries.
 			if(enforced != -1){
 				SelectPowerupButton(enforced);
-			} else if(prefered != -1){
-				SelectPowerupButton(prefered);
+			} else if(preferred != -1){
+				SelectPowerupButton(preferred);
 			} else {
 				for (int i = 0; i < 4; i++) {
 					if( null != selectablePowerups[i]) {

@@ -21,7 +21,7 @@ public class PowerupManager
 	private Powerup loseConditionPowerup;
 	
     private int forcedPowerupSelection = -1; // to enforce a defined powerup powerup 0 - 5
-    private int preferedPowerupSelection = -1; // to favor a given powerup 0 - 5
+    private int preferredPowerupSelection = -1; // to favor a given powerup 0 - 5
     public PowerupManager()
     {
         powerupsList = new List<Powerup>();
@@ -201,11 +201,11 @@ public class PowerupManager
         }
     }
 
-    public void SetPreferedPowerupSelection(string name)
+    public void SetPreferredPowerupSelection(string name)
     {
         if (name == string.Empty)
         {
-            preferedPowerupSelection = -1;
+            preferredPowerupSelection = -1;
         }
         else
         {
@@ -213,7 +213,7 @@ public class PowerupManager
             {
                 if (selectablePowerups[i] != null && selectablePowerups[i].Type == GetTypeByString(name))
                 {
-                    preferedPowerupSelection = i;
+                    preferredPowerupSelection = i;
                     break;
                 }
             }
@@ -225,9 +225,9 @@ public class PowerupManager
         return forcedPowerupSelection;
     }
 
-    public int GetPreferedPowerupSelection()
+    public int GetPreferredPowerupSelection()
     {
-        return preferedPowerupSelection;
+        return preferredPowerupSelection;
     }
 	
 	public void SetSelectablePowerups(string[] powerups)
@@ -248,7 +248,7 @@ public class PowerupManager
 
         // Indices refer to the old list, so they are cleared whenever the list is rebuilt.
         forcedPowerupSelection = -1;
-        preferedPowerupSelection = -1;
+        preferredPowerupSelection = -1;
     }
 	
     public Powerup.Types GetTypeByString(string str)

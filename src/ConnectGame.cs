@@ -1165,14 +1165,14 @@ public class ConnectGame : BaseBoard
 
         // A lasso lists its closing tile twice, so one is subtracted to get the real tile count
         // used against the special-tile thresholds.
-        int numInfectedTiles = selectedTiles.Count;
+        int numSelectedTiles = selectedTiles.Count;
         if (circularSelection)
         {
-            numInfectedTiles--;
+            numSelectedTiles--;
         }
 
         int bonus = 0;
-        if (numInfectedTiles >= tilesForCrossLineDestroyer)
+        if (numSelectedTiles >= tilesForCrossLineDestroyer)
         {
             cinderellaCharacter.PlayAnim("applause");
         }
@@ -1250,18 +1250,18 @@ public class ConnectGame : BaseBoard
             // The lasso's loop-start tile is broken without spawning a special tile. It also
             // appears again as the duplicate last entry, which the final else-if skips unless the
             // special-tile branch catches it.
-            if (selcnt == circularSelectionBase && circularSelection && numInfectedTiles >= tilesForLineDestroyer)
+            if (selcnt == circularSelectionBase && circularSelection && numSelectedTiles >= tilesForLineDestroyer)
             {
                 // don't create magic lines
                 BreakTile(t, true, true, true);
             }
             // last tile
-            else if (selectedTiles.Count == 0 && numInfectedTiles >= tilesForLineDestroyer)
+            else if (selectedTiles.Count == 0 && numSelectedTiles >= tilesForLineDestroyer)
             {
                 // From tilesForFullLineDestroyer tiles up (12 by default), if the level allows
                 // level 3, the last tile becomes an egg, but only when its exact type is
                 // NormalTile or BlinkingTile.
-                if (numInfectedTiles >= tilesForFullLineDestroyer && levelData.wishMagicMax >= 3)
+                if (numSelectedTiles >= tilesForFullLineDestroyer && levelData.wishMagicMax >= 3)
                 {
                     if (t.GetType() == typeof(NormalTile) || t.GetType() == typeof(BlinkingTile))
                     {
@@ -1278,7 +1278,7 @@ public class ConnectGame : BaseBoard
                     {
                         t.Selected = false;
                         int score = lineDestroyScore;
-                        if (numInfectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
+                        if (numSelectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
                         {
                             score += crossDestroyScore;
                         }
@@ -1291,7 +1291,7 @@ public class ConnectGame : BaseBoard
                         newEggTile = SpawnTile<EggTile>(t.GridPos.row, t.GridPos.col, TileColors.None, true);
                         newEggTile.spawnColor = t.TileColor;
 
-                        if (numInfectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
+                        if (numSelectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
                         {
                             newEggTile.SetDirections(true, true);
                             score += crossDestroyScore;
@@ -1319,7 +1319,7 @@ public class ConnectGame : BaseBoard
                 else
                 {
                     int score = lineDestroyScore;
-                    if (numInfectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
+                    if (numSelectedTiles >= tilesForCrossLineDestroyer && levelData.wishMagicMax >= 2)
                     {
                         score += crossDestroyScore;
                     }
@@ -1333,8 +1333,8 @@ public class ConnectGame : BaseBoard
             }
 
             // There is one segment per link: count - 1 for an open chain, plus the closing segment
-            // for a lasso, so the lasso also destroys segment index numInfectedTiles - 1.
-            if (selcnt < numInfectedTiles - 1 || (circularSelection && selcnt < numInfectedTiles))
+            // for a lasso, so the lasso also destroys segment index numSelectedTiles - 1.
+            if (selcnt < numSelectedTiles - 1 || (circularSelection && selcnt < numSelectedTiles))
             {
                 selectionSegments[selcnt].DelayedDestroy();
             }
